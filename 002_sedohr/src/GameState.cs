@@ -2,7 +2,6 @@ using System;
 using rhodes.input;
 using Microsoft.Xna.Framework;
 using melnefen.graphics;
-using rhodes.core;
 using melnefen.engine;
 using melnefen.physics;
 using rhodes.audio;

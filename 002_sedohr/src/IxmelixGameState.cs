@@ -8,18 +8,11 @@ using Microsoft.Xna.Framework.Content;
 using rhodes.audio;
 using sedohr.weapon;
 using sedohr.player;
-using sedohr.hud;
 using melnefen.graphics;
-using rhodes.behaviors;
 using melnefen.engine;
-using rhodes.core;
-using rhodes;
 using melnefen.physics;
 using FarseerGames.FarseerPhysics.Dynamics;
 using FarseerGames.FarseerPhysics.Collisions;
-using melnefen.physics.data;
-using sedohr.menu;
-using rhodes.types;
 
 namespace sedohr
 {

@@ -2,7 +2,6 @@
 
 using System.Collections.Generic;
 
-using melnefen.graphics.tiling;
 
 using Microsoft.Xna.Framework.Content;
 #endregion

@@ -2,11 +2,8 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Content;
 
-using rhodes.core;
 using melnefen.graphics;
 using rhodes.input;
-using sedohr.menu;
-using rhodes.types;
 namespace sedohr
 {
     /// <summary>

@@ -282,7 +282,7 @@ namespace sedohr
 
 			// Unlike the other managers this one is fed real elapsed milliseconds, not game
 			// seconds.
-			ExplosionManager.getSingleton.update(gameTime.ElapsedRealTime.Milliseconds);
+			ExplosionManager.getSingleton.update(gameTime.ElapsedGameTime.Milliseconds);
         }
         public override void shutdown()
         {

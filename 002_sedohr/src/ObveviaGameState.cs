@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Graphics;
 using System.Collections.Generic;
-using rhodes.gamestates;
-using melnefen.graphics.tiling;
 
 using sedohr.objects;
 using sedohr.player;
@@ -15,10 +13,8 @@ using melnefen.physics;
 using melnefen.graphics.particles.emitters;
 using rhodes.input;
 using melnefen.graphics;
-using rhodes.input.keyboard;
 using Microsoft.Xna.Framework.Audio;
 using rhodes.audio;
-using rhodes.path;
 using sedohr.weapon;
 
 #endregion

@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Content;
-using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using melnefen.graphics;
@@ -9,11 +8,6 @@ using FarseerGames.FarseerPhysics.Collisions;
 
 using rhodes.input;
 
-using sedohr.titlestate;
-using sedohr.helpstate;
-using sedohr.pausestate;
-using sedohr.creditstate;
-using sedohr.winstate;
 
 using melnefen.physics;
 using rhodes.audio;
@@ -24,7 +18,7 @@ namespace sedohr
     /// Owns the window and frame loop and hands each frame's update and draw to the game state
     /// manager.
     /// </summary>
-    class SedohrGame : Game
+    partial class SedohrGame : Game
     {
         #region Constants
         private const bool START_IN_FULLSCREEN = false;
@@ -41,14 +35,6 @@ namespace sedohr
         #endregion
 
         #region Constructor and Initialization
-        public SedohrGame()
-        {
-            this.graphics = new GraphicsDeviceManager( this );
-            this.content = new ContentManager( this.Services );
-
-            this.gameStateManager = new GameStateManager();
-        }
-
         protected override void Initialize()
         {
             /*
@@ -56,7 +42,7 @@ namespace sedohr
              */
             this.graphics.PreferredBackBufferWidth = HORIZONTAL_RESOLUTION;
             this.graphics.PreferredBackBufferHeight = VERTICAL_RESOLUTION;
-            this.graphics.MinimumPixelShaderProfile = ShaderProfile.PS_2_0;
+            this.graphics.GraphicsProfile = GraphicsProfile.Reach;
             this.graphics.IsFullScreen = START_IN_FULLSCREEN;
             // ApplyChanges must run before the Rhodes singletons are initialised, so the camera
             // below reads the back buffer size that is actually in effect.

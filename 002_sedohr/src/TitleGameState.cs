@@ -5,7 +5,6 @@ using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using melnefen.graphics;
-using rhodes.global;
 using rhodes.input;
 using rhodes.audio;
 

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework.Graphics;
 
 using rhodes.audio;
 using melnefen.engine;
-using rhodes.global;
 using rhodes.input;
 
 using FarseerGames.FarseerPhysics.Collisions;

@@ -14,7 +14,6 @@ using melnefen.engine;
 using melnefen.graphics;
 using melnefen.graphics.particles;
 using melnefen.graphics.particles.emitters;
-using melnefen.graphics.particles.values;
 using Microsoft.Xna.Framework.Input;
 
 namespace sedohr.player

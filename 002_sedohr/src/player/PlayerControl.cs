@@ -6,7 +6,6 @@ using Microsoft.Xna.Framework.Input;
 using melnefen.graphics;
 using melnefen.physics;
 using melnefen.engine;
-using rhodes.types;
 
 namespace sedohr.player
 {

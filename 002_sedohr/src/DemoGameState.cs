@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
-using rhodes;
 using melnefen.graphics;
 using melnefen.graphics.particles;
 using melnefen.graphics.particles.emitters;
@@ -10,11 +9,11 @@ using rhodes.audio;
 using rhodes.input;
 using melnefen.engine;
 using Microsoft.Xna.Framework.Input;
-using lannevio.player;
-using lannevio.weapon;
-using lannevio.objects;
+using sedohr.player;
+using sedohr.weapon;
+using sedohr.objects;
 
-namespace lannevio
+namespace sedohr
 {
     class DemoGameState : GameState
     {
@@ -615,9 +614,9 @@ namespace lannevio
 
 
                 // World related
-                ExplosionManager.getSingleton.update( gameTime.ElapsedRealTime.Milliseconds );
+                ExplosionManager.getSingleton.update( gameTime.ElapsedGameTime.Milliseconds );
 
-                objectManager.update( gameTime.ElapsedRealTime.Milliseconds );
+                objectManager.update( gameTime.ElapsedGameTime.Milliseconds );
             }
         }
 

@@ -1,4 +1,3 @@
-using rho1;
 
 
 using Microsoft.Xna.Framework;
@@ -6,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 
 using FarseerGames.FarseerPhysics.Collisions;
 
-namespace lannevio.player
+namespace sedohr.player
 {
     abstract class PlayerState
     {
