@@ -14,12 +14,5 @@ namespace melnefen.scripting
             _results = results;
         }
 
-        /// <summary>
-        /// The compiler's results: errors, and the compiled assembly when there are none.
-        /// </summary>
-        public CompilerResults Results
-        {
-            get { return _results; }
-        }
     }
 }
