@@ -57,7 +57,7 @@ namespace melnefen.graphics
 
             // Create the actual vertex declaration if it is currently null or disposed
             if (_declaration == null || _declaration.IsDisposed) {
-                _declaration = new VertexDeclaration(GraphicsCore.getSingleton.Graphics.GraphicsDevice, VertexPositionTexture.VertexElements);
+                _declaration = VertexPositionTexture.VertexDeclaration;
             }
 		}
 

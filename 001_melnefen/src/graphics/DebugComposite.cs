@@ -22,9 +22,8 @@ namespace melnefen.graphics
                                new RenderTarget2D( core.Graphics.GraphicsDevice,
                                                    core.Width,
                                                    core.Height,
-                                                   1, SurfaceFormat.Color,
-                                                   core.Graphics.GraphicsDevice.PresentationParameters.MultiSampleType,
-                                                   core.Graphics.GraphicsDevice.PresentationParameters.MultiSampleQuality ) );
+                                                   false, SurfaceFormat.Color,
+                                                   DepthFormat.None ) );
             _effect = EffectResourceManager.getSingleton.load( "assets/shaders/genericPost" );
         }
 
@@ -39,9 +38,8 @@ namespace melnefen.graphics
             // screen.
             device.SetRenderTarget( 0, null );
             // Culling is off so the quad draws whatever its winding.
-            device.RenderState.CullMode = CullMode.None;
+            device.RasterizerState = RasterizerState.CullNone;
 
-            device.VertexDeclaration = _declaration;
             _effect.Begin( );
             for ( int x = 0; x < _effect.CurrentTechnique.Passes.Count; x++ )
             {

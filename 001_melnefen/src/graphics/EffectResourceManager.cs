@@ -14,7 +14,7 @@ namespace melnefen.graphics
 
         private EffectResourceManager( )
         {
-            _resources.Add( "BasicEffect", new BasicEffect( GraphicsCore.getSingleton.Graphics.GraphicsDevice, null ) );
+            _resources.Add( "BasicEffect", new BasicEffect( GraphicsCore.getSingleton.Graphics.GraphicsDevice ) );
         }
 
         public static EffectResourceManager getSingleton

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 
-using rhodes;
 using melnefen.graphics;
 
 namespace melnefen.graphics

@@ -35,18 +35,16 @@ namespace melnefen.graphics
                                new RenderTarget2D( core.Graphics.GraphicsDevice,
                                                    core.Width,
                                                    core.Height,
-                                                   1, SurfaceFormat.Color,
-                                                   core.Graphics.GraphicsDevice.PresentationParameters.MultiSampleType,
-                                                   core.Graphics.GraphicsDevice.PresentationParameters.MultiSampleQuality ) );
+                                                   false, SurfaceFormat.Color,
+                                                   DepthFormat.None ) );
             // The normal map uses the back-buffer format, while the diffuse target is fixed to
             // Color.
             _outputTarget.Add( "normalTexture",
                                new RenderTarget2D( core.Graphics.GraphicsDevice,
                                                    core.Width,
                                                    core.Height,
-                                                   1, core.Graphics.GraphicsDevice.PresentationParameters.BackBufferFormat,
-                                                   core.Graphics.GraphicsDevice.PresentationParameters.MultiSampleType,
-                                                   core.Graphics.GraphicsDevice.PresentationParameters.MultiSampleQuality ) );
+                                                   false, core.Graphics.GraphicsDevice.PresentationParameters.BackBufferFormat,
+                                                   DepthFormat.None ) );
             // (127, 127, 255) is the flat normal pointing straight out of the screen, so empty
             // areas read as unlit flat surface.
             _normalClear = new Color( 127, 127, 255, 255 );

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Graphics;
 
-using rhodes;
 using melnefen.graphics;
 using melnefen.graphics.particles.emitters;
 using RhodesProcessorLib;

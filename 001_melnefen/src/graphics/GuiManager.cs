@@ -1,0 +1,123 @@
+using System;
+using System.Collections.Generic;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace melnefen.graphics
+{
+    /// <summary>
+    /// Keeps the screen-space sprites and messages of the menus and HUDs, by name, apart from
+    /// the scene's sprites in the SpriteManager. GuiManager is a singleton object.
+    /// </summary>
+    public class GuiManager
+    {
+        private static object _syncRoot = new Object();
+        private static volatile GuiManager _instance;
+
+        /// <summary>
+        /// Drawn in name order, sprites first and messages over them.
+        /// </summary>
+        private SortedDictionary<string, Sprite> _sprites;
+        private SortedDictionary<string, Message> _messages;
+
+        private GuiManager()
+        {
+            _sprites = new SortedDictionary<string, Sprite>();
+            _messages = new SortedDictionary<string, Message>();
+        }
+
+        public static GuiManager getSingleton
+        {
+            get
+            {
+                if (_instance == null)
+                {
+                    lock (_syncRoot)
+                    {
+                        if (_instance == null)
+                        {
+                            _instance = new GuiManager();
+                        }
+                    }
+                }
+
+                return _instance;
+            }
+        }
+
+        /// <summary>
+        /// A name already loaded returns its sprite and the map file is ignored, as in
+        /// SpriteManager.load.
+        /// </summary>
+        public Sprite load(string name, string spriteMapFile)
+        {
+            Sprite sprite = null;
+            if (!_sprites.TryGetValue(name, out sprite))
+            {
+                sprite = new Sprite(name, SpriteResourceManager.getSingleton.load(spriteMapFile));
+                _sprites.Add(name, sprite);
+            }
+            return sprite;
+        }
+
+        /// <summary>
+        /// A name already loaded keeps its message; the new one is not drawn.
+        /// </summary>
+        public void load(string name, Message message)
+        {
+            if (!_messages.ContainsKey(name))
+            {
+                _messages.Add(name, message);
+            }
+        }
+
+        /// <summary>
+        /// Returns null for a name not loaded.
+        /// </summary>
+        public Message getMessage(string name)
+        {
+            Message message = null;
+            _messages.TryGetValue(name, out message);
+            return message;
+        }
+
+        /// <summary>
+        /// Forgets every GUI sprite and message.
+        /// </summary>
+        public void removeAll()
+        {
+            _sprites.Clear();
+            _messages.Clear();
+        }
+
+        public void update(float elapsedTime)
+        {
+            foreach (Sprite sprite in _sprites.Values)
+            {
+                sprite.update(elapsedTime);
+            }
+        }
+
+        /// <summary>
+        /// Draws the visible sprites and messages in screen space, with no camera.
+        /// </summary>
+        public void render()
+        {
+            SpriteBatch spriteBatch = GraphicsCore.getSingleton.SpriteBatch;
+
+            spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
+            foreach (Sprite sprite in _sprites.Values)
+            {
+                sprite.render(SpriteMap.DIFFUSE, null, Vector2.Zero, Vector2.One);
+            }
+            foreach (Message message in _messages.Values)
+            {
+                if (message.visible)
+                {
+                    message.render();
+                }
+            }
+            spriteBatch.End();
+        }
+    }
+}
