@@ -15,15 +15,20 @@ namespace melnefen.graphics
         private static volatile GuiManager _instance;
 
         /// <summary>
-        /// Drawn in name order, sprites first and messages over them.
+        /// Drawn in the order loaded, sprites first and messages over them. Every message loaded is
+        /// drawn, while a name looks up the first message loaded under it.
         /// </summary>
-        private SortedDictionary<string, Sprite> _sprites;
-        private SortedDictionary<string, Message> _messages;
+        private Dictionary<string, Sprite> _sprites;
+        private List<Sprite> _spriteList;
+        private Dictionary<string, Message> _messages;
+        private List<Message> _messageList;
 
         private GuiManager()
         {
-            _sprites = new SortedDictionary<string, Sprite>();
-            _messages = new SortedDictionary<string, Message>();
+            _sprites = new Dictionary<string, Sprite>();
+            _spriteList = new List<Sprite>();
+            _messages = new Dictionary<string, Message>();
+            _messageList = new List<Message>();
         }
 
         public static GuiManager getSingleton
@@ -56,12 +61,13 @@ namespace melnefen.graphics
             {
                 sprite = new Sprite(name, SpriteResourceManager.getSingleton.load(spriteMapFile));
                 _sprites.Add(name, sprite);
+                _spriteList.Add(sprite);
             }
             return sprite;
         }
 
         /// <summary>
-        /// A name already loaded keeps its message; the new one is not drawn.
+        /// A name already loaded keeps its message for getMessage; the new one is drawn as well.
         /// </summary>
         public void load(string name, Message message)
         {
@@ -69,6 +75,7 @@ namespace melnefen.graphics
             {
                 _messages.Add(name, message);
             }
+            _messageList.Add(message);
         }
 
         /// <summary>
@@ -87,12 +94,14 @@ namespace melnefen.graphics
         public void removeAll()
         {
             _sprites.Clear();
+            _spriteList.Clear();
             _messages.Clear();
+            _messageList.Clear();
         }
 
         public void update(float elapsedTime)
         {
-            foreach (Sprite sprite in _sprites.Values)
+            foreach (Sprite sprite in _spriteList)
             {
                 sprite.update(elapsedTime);
             }
@@ -106,11 +115,11 @@ namespace melnefen.graphics
             SpriteBatch spriteBatch = GraphicsCore.getSingleton.SpriteBatch;
 
             spriteBatch.Begin(SpriteBlendMode.AlphaBlend);
-            foreach (Sprite sprite in _sprites.Values)
+            foreach (Sprite sprite in _spriteList)
             {
                 sprite.render(SpriteMap.DIFFUSE, null, Vector2.Zero, Vector2.One);
             }
-            foreach (Message message in _messages.Values)
+            foreach (Message message in _messageList)
             {
                 if (message.visible)
                 {
