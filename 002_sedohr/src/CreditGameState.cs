@@ -108,7 +108,7 @@ namespace sedohr
         public override void run()
         {
             GraphicsDevice device = GraphicsCore.getSingleton.Graphics.GraphicsDevice;
-            device.Clear(Color.TransparentBlack);
+            device.Clear(Color.Transparent);
 
             GuiManager.getSingleton.render();
 

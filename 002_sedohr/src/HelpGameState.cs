@@ -162,7 +162,7 @@ namespace sedohr
         override public void run()
         {
             // Clears to transparent and draws only the GUI.
-            GraphicsCore.getSingleton.Graphics.GraphicsDevice.Clear(Color.TransparentBlack);
+            GraphicsCore.getSingleton.Graphics.GraphicsDevice.Clear(Color.Transparent);
             GuiManager.getSingleton.render();
         }
         /// <summary>

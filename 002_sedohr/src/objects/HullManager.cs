@@ -11,7 +11,7 @@ namespace sedohr.objects
         /// <summary>
         /// Lock object for double-checked creation of the singleton.
         /// </summary>
-        private static object _syncRoot = new Object();
+        private static object _syncRoot = new object();
 
         /// <summary>
         /// Singleton method for the Hull Manager class.
