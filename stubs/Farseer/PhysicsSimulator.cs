@@ -129,20 +129,27 @@ namespace FarseerGames.FarseerPhysics
         /// </summary>
         private List<Pair> findPairs(float dt)
         {
-            Geom[] geoms = _geoms.ToArray();
+            // Only enabled geoms take part. Sorted by their left edges, each is tried against those
+            // starting before its right edge.
+            Geom[] geoms = _geoms.FindAll(g => g.CollisionEnabled && g.Body.Enabled).ToArray();
             foreach (Geom geom in geoms) geom.updateWorld();
+            Array.Sort(geoms, (p, q) => p._min.X.CompareTo(q._min.X));
             float restingSpeed = 2 * _gravity.Length() * dt;
 
             List<Pair> pairs = new List<Pair>();
             for (int i = 0; i < geoms.Length; i++)
             {
-                for (int j = i + 1; j < geoms.Length; j++)
+                for (int j = i + 1; j < geoms.Length && geoms[j]._min.X <= geoms[i]._max.X; j++)
                 {
                     Geom a = geoms[i], b = geoms[j];
-                    if (!a.CollisionEnabled || !b.CollisionEnabled || !a.Body.Enabled || !b.Body.Enabled
-                        || a.Body == b.Body || (a.Body.IsStatic && b.Body.IsStatic)
+                    if (a.Body == b.Body || (a.Body.IsStatic && b.Body.IsStatic)
                         || (a.CollisionCategories & b.CollidesWith) == 0 || (b.CollisionCategories & a.CollidesWith) == 0
-                        || a._max.X < b._min.X || b._max.X < a._min.X || a._max.Y < b._min.Y || b._max.Y < a._min.Y)
+                        || a._max.Y < b._min.Y || b._max.Y < a._min.Y)
+                        continue;
+
+                    // With no handler to call and no response, touching changes nothing.
+                    if (a.CollisionHandler == null && b.CollisionHandler == null
+                        && !(a.CollisionResponseEnabled && b.CollisionResponseEnabled))
                         continue;
 
                     Vector2 normal;
