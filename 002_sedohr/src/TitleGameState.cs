@@ -34,6 +34,11 @@ namespace sedohr
 
         private Input _input;
 
+        /// <summary>
+        /// Escape still held from the state that was left with it; it must not quit the game too.
+        /// </summary>
+        private bool _escapeHeld;
+
         public TitleGameState(GameStateManager parent)
             : base(parent)
         {
@@ -149,6 +154,7 @@ namespace sedohr
         public override void resume()
         {
             _pause = false;
+            _escapeHeld = Keyboard.GetState().IsKeyDown(Keys.Escape);
             foreach (Sprite titleSprite in _titleItems.Values)
             {
                 titleSprite.Visible = true;
@@ -300,11 +306,12 @@ namespace sedohr
             }
 
             cur = Keyboard.GetState();
-            if (cur.IsKeyDown(Keys.Escape))
+            if (cur.IsKeyDown(Keys.Escape) && !_escapeHeld)
             {
                 Console.Out.WriteLine(GAME_STATE_NAME + " escape");
                 _parent.shutdown();
             }
+            _escapeHeld = _escapeHeld && cur.IsKeyDown(Keys.Escape);
         }
 
         public override void shutdown()
