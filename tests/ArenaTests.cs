@@ -27,6 +27,19 @@ namespace sedohr.tests
             _fixture = fixture;
         }
 
+        /// <summary>
+        /// The arena every arena test shares, loaded on first use.
+        /// </summary>
+        internal static DemoGameState arena(GameStateManager manager)
+        {
+            if (_arena == null)
+            {
+                _arena = new DemoGameState(manager);
+                _arena.load();
+            }
+            return _arena;
+        }
+
         private static T field<T>(object owner, string name)
         {
             return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
@@ -48,11 +61,7 @@ namespace sedohr.tests
                 GameStateManager manager = _fixture.Manager;
                 Input input = manager.getInput();
                 InputState current = input.current[0], previous = input.previous[0];
-                if (_arena == null)
-                {
-                    _arena = new DemoGameState(manager);
-                    _arena.load();
-                }
+                arena(manager);
                 PlayerManager players = field<PlayerManager>(_arena, "playerManager");
                 foreach (Player player in players.Players.Values)
                 {

@@ -33,6 +33,7 @@ namespace sedohr
 
         // Extras
         private ObjectManager objectManager;
+        private Hole hole;
 
         //HUD items 
         private SortedDictionary<string, Sprite> _hudItems;
@@ -191,6 +192,10 @@ namespace sedohr
             LevelLaser ll2 = new LevelLaser( "level_laser2", playerManager, objectManager );
             ll2.Entity.Sprite.Visible = false;
             objectLayer.AddSprite( ll2.Entity.Sprite.Name, ll2.Entity.Sprite );
+
+            //hole
+            hole = new Hole( "hole", playerManager, objectManager );
+            objectLayer.AddSprite( hole.Entity.Sprite.Name, hole.Entity.Sprite );
 
             _smokeLeft1 =
                 ParticleManager.getSingleton.load( "smoke", "assets/particles/smokeEffect" );
@@ -617,6 +622,8 @@ namespace sedohr
                 ExplosionManager.getSingleton.update( gameTime.ElapsedGameTime.Milliseconds );
 
                 objectManager.update( gameTime.ElapsedGameTime.Milliseconds );
+
+                hole.update( gameTime.ElapsedGameTime.Milliseconds * 0.001f );
             }
         }
 

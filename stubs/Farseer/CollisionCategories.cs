@@ -4,7 +4,7 @@ using System;
 namespace FarseerGames.FarseerPhysics.Enums
 {
     /// <summary>
-    /// Collision category bits: two geoms meet only when each one's categories are in the other's
+    /// Collision category bits: two geoms meet when either one's categories are in the other's
     /// CollidesWith.
     /// </summary>
     [Flags]

@@ -96,6 +96,7 @@ namespace FarseerGames.FarseerPhysics.Collisions
 
         private Geom add(PhysicsSimulator physicsSimulator, Geom geom)
         {
+            geom._id = physicsSimulator._geoms.Count;
             physicsSimulator._geoms.Add(geom);
             return geom;
         }

@@ -22,6 +22,11 @@ namespace FarseerGames.FarseerPhysics.Collisions
         /// </summary>
         public CollisionHandlerDelegate CollisionHandler;
 
+        /// <summary>
+        /// Order of making, set by the factory; of two meeting geoms the earlier one's handler is
+        /// called first.
+        /// </summary>
+        internal int _id;
         private Body _body;
         private Vector2 _offset;
         private Vector2[] _local;

@@ -141,9 +141,12 @@ namespace FarseerGames.FarseerPhysics
             {
                 for (int j = i + 1; j < geoms.Length && geoms[j]._min.X <= geoms[i]._max.X; j++)
                 {
+                    // As Farseer orders its arbiters: the geom made first is a, and its handler is
+                    // called first.
                     Geom a = geoms[i], b = geoms[j];
+                    if (b._id < a._id) { a = geoms[j]; b = geoms[i]; }
                     if (a.Body == b.Body || (a.Body.IsStatic && b.Body.IsStatic)
-                        || (a.CollisionCategories & b.CollidesWith) == 0 || (b.CollisionCategories & a.CollidesWith) == 0
+                        || ((a.CollisionCategories & b.CollidesWith) == 0 && (b.CollisionCategories & a.CollidesWith) == 0)
                         || a._max.Y < b._min.Y || b._max.Y < a._min.Y)
                         continue;
 

@@ -39,10 +39,13 @@ namespace melnefen.engine
             _sprite.update(elapsedTime);
         }
 
+        /// <summary>
+        /// A dead (inactive) entity is not drawn and takes no part in the simulation.
+        /// </summary>
         public bool Active
         {
             get { return _active; }
-            set { _active = value; }
+            set { _active = _sprite.Visible = _physicsBody.Body.Enabled = value; }
         }
 
         public PhysicsBody PhysicsBody

@@ -316,8 +316,7 @@ namespace sedohr.objects
             // A new Random each call is seeded from the clock, so two calls close together pick
             // the same point.
             Random rand = new Random();
-            // The upper bound is exclusive, so only the first eight points can ever be chosen.
-            Vector2 spawnPosition = _spawnPoints[rand.Next(0, 8)];
+            Vector2 spawnPosition = _spawnPoints[rand.Next(0, _spawnPoints.Count)];
             this._entity.PhysicsBody.Body.Position = spawnPosition;
             this._entity.Sprite.Position = spawnPosition;
             // Resets the inactive timer here. The active timer is reset in Despawn, so each phase

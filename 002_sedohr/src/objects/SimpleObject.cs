@@ -142,6 +142,7 @@ namespace sedohr.objects
                 // The body is moved far from the arena rather than removed from the simulation.
                 _simpleEntity.PhysicsBody.Body.Position = new Vector2(-8000, 8000);
 
+                SceneManager.getSingleton.getActiveScene().getLayer(5).AddParticle("destroyed", _destroyedEffect);
                 foreach (PointEmitter pEmitter in _destroyedEffect.Emitters)
                 {
                     pEmitter.EmitterPosition = _simpleEntity.Sprite.Position;
