@@ -46,6 +46,7 @@ namespace sedohr
         }
 
         private bool cameraFixed = true;
+        private KeyboardState _previousKeys;
         /**
          * Contructor, instantiate some objects
          */
@@ -256,9 +257,7 @@ namespace sedohr
                 _parent.popGameState();
             }
 
-            // IsKeyDown has no edge check, so holding Tab flips the camera mode every frame it is
-            // held.
-            if (Keyboard.GetState().IsKeyDown(Keys.Tab))
+            if (state.IsKeyDown(Keys.Tab) && _previousKeys.IsKeyUp(Keys.Tab))
             {
                 if (cameraFixed)
                 {
@@ -279,6 +278,7 @@ namespace sedohr
                     cameraFixed = true;
                 }
             }
+            _previousKeys = state;
 
 			// Unlike the other managers this one is fed real elapsed milliseconds, not game
 			// seconds.
