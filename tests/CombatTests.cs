@@ -211,6 +211,8 @@ namespace sedohr.tests
                 Assert.Equal(100, shooter.HealthPoints);
                 Assert.Equal(0.96f, hud["player2poshealth"].Scale.X, 3);
                 Assert.Equal(1f, hud["player1poshealth"].Scale.X);
+                List<Sprite> drawn = field<List<Sprite>>(GuiManager.getSingleton, "_spriteList");
+                Assert.True(drawn.IndexOf(hud["player2neghealth"]) < drawn.IndexOf(hud["player2poshealth"]));
                 Assert.InRange(hud["player1weaponCD"].Scale.X, 0.1f, 0.7f);
                 Assert.DoesNotContain(ProjectileManager.getSingleton.PistolProjectiles.Values, p => p.Active);
 

@@ -15,8 +15,9 @@ namespace melnefen.graphics
         private static volatile GuiManager _instance;
 
         /// <summary>
-        /// Drawn in the order loaded, sprites first and messages over them. Every message loaded is
-        /// drawn, while a name looks up the first message loaded under it.
+        /// Sprites are drawn first, in name order, so a HUD's bars lie as their names rank them (a
+        /// player's "neghealth" under its "poshealth"); messages over them in the order loaded.
+        /// Every message loaded is drawn, while a name looks up the first message loaded under it.
         /// </summary>
         private Dictionary<string, Sprite> _sprites;
         private List<Sprite> _spriteList;
@@ -61,7 +62,8 @@ namespace melnefen.graphics
             {
                 sprite = new Sprite(name, SpriteResourceManager.getSingleton.load(spriteMapFile));
                 _sprites.Add(name, sprite);
-                _spriteList.Add(sprite);
+                int after = _spriteList.FindIndex(s => string.CompareOrdinal(s.Name, name) > 0);
+                _spriteList.Insert(after < 0 ? _spriteList.Count : after, sprite);
             }
             return sprite;
         }
