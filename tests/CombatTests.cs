@@ -515,6 +515,7 @@ namespace sedohr.tests
                     part.PhysicsBody.Body.Position = _positions[part.Name];
                     part.PhysicsBody.Body.Rotation = 0;
                     part.PhysicsBody.Body.LinearVelocity = Vector2.Zero;
+                    typeof(Body).GetField("_angularVelocity", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(part.PhysicsBody.Body, 0f);
                     part.Sprite.Color = Vector4.One;
                 }
                 foreach (KeyValuePair<string, List<Joint>> part in _joints)
