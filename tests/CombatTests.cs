@@ -211,6 +211,8 @@ namespace sedohr.tests
                 Assert.Equal(100, shooter.HealthPoints);
                 Assert.Equal(0.96f, hud["player2poshealth"].Scale.X, 3);
                 Assert.Equal(1f, hud["player1poshealth"].Scale.X);
+                List<Sprite> drawn = field<List<Sprite>>(GuiManager.getSingleton, "_spriteList");
+                Assert.True(drawn.IndexOf(hud["player2neghealth"]) < drawn.IndexOf(hud["player2poshealth"]));
                 Assert.InRange(hud["player1weaponCD"].Scale.X, 0.1f, 0.7f);
                 Assert.DoesNotContain(ProjectileManager.getSingleton.PistolProjectiles.Values, p => p.Active);
 
@@ -513,6 +515,7 @@ namespace sedohr.tests
                     part.PhysicsBody.Body.Position = _positions[part.Name];
                     part.PhysicsBody.Body.Rotation = 0;
                     part.PhysicsBody.Body.LinearVelocity = Vector2.Zero;
+                    typeof(Body).GetField("_angularVelocity", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(part.PhysicsBody.Body, 0f);
                     part.Sprite.Color = Vector4.One;
                 }
                 foreach (KeyValuePair<string, List<Joint>> part in _joints)
