@@ -145,6 +145,9 @@ namespace FarseerGames.FarseerPhysics
                     // called first.
                     Geom a = geoms[i], b = geoms[j];
                     if (b._id < a._id) { a = geoms[j]; b = geoms[i]; }
+                    // As in Farseer 2, a pair is skipped only when neither side's categories are in
+                    // the other's CollidesWith: a player's melee sensor (CollidesWith Cat6 only)
+                    // still meets the other players, whose CollidesWith holds its category.
                     if (a.Body == b.Body || (a.Body.IsStatic && b.Body.IsStatic)
                         || ((a.CollisionCategories & b.CollidesWith) == 0 && (b.CollisionCategories & a.CollidesWith) == 0)
                         || a._max.Y < b._min.Y || b._max.Y < a._min.Y)
