@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using melnefen.graphics;
@@ -9,6 +8,7 @@ using rhodes.input;
 using sedohr.objects;
 using sedohr.player;
 using Xunit;
+using static sedohr.tests.GameFixture;
 
 namespace sedohr.tests
 {
@@ -38,16 +38,6 @@ namespace sedohr.tests
                 _arena.load();
             }
             return _arena;
-        }
-
-        private static T field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        private static string state(Player player)
-        {
-            return field<PlayerState>(player, "_currentState").Name;
         }
 
         /// <summary>
@@ -82,14 +72,6 @@ namespace sedohr.tests
                     input.previous[0] = previous;
                 }
             });
-        }
-
-        private static void step(GameState arena, int frames)
-        {
-            for (int i = 0; i < frames; i++)
-            {
-                arena.update(GameFixture.frame());
-            }
         }
 
         [Fact]

@@ -16,6 +16,7 @@ using sedohr.objects;
 using sedohr.player;
 using sedohr.weapon;
 using Xunit;
+using static sedohr.tests.GameFixture;
 
 namespace sedohr.tests
 {
@@ -35,39 +36,6 @@ namespace sedohr.tests
             _fixture = fixture;
         }
 
-        private static T field<T>(object owner, string name)
-        {
-            for (Type type = owner.GetType(); type != null; type = type.BaseType)
-            {
-                FieldInfo info = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
-                if (info != null) return (T)info.GetValue(owner);
-            }
-            throw new MissingFieldException(name);
-        }
-
-        private static T staticField<T>(Type type, string name)
-        {
-            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-        }
-
-        private static string state(Player player)
-        {
-            return field<PlayerState>(player, "_currentState").Name;
-        }
-
-        private GameState top()
-        {
-            return field<Stack<GameState>>(_fixture.Manager, "_stateStack").Peek();
-        }
-
-        private static void step(GameState state, int frames)
-        {
-            for (int i = 0; i < frames; i++)
-            {
-                state.update(GameFixture.frame());
-            }
-        }
-
         /// <summary>
         /// Steps until the condition holds, at most the given frames; returns the frames taken.
         /// </summary>
@@ -80,23 +48,6 @@ namespace sedohr.tests
             }
             Assert.True(condition());
             return frames;
-        }
-
-        /// <summary>
-        /// One frame of the top state with the menu player's button just pressed.
-        /// </summary>
-        private void press(Input input, string button)
-        {
-            int player = (int)_fixture.Manager.PlayerControllingMenu;
-            InputState current = input.current[player], previous = input.previous[player];
-            object pressed = current, released = previous;
-            typeof(InputState).GetField(button).SetValue(pressed, ButtonState.Pressed);
-            typeof(InputState).GetField(button).SetValue(released, ButtonState.Released);
-            input.current[player] = (InputState)pressed;
-            input.previous[player] = (InputState)released;
-            top().update(GameFixture.frame());
-            input.current[player] = current;
-            input.previous[player] = previous;
         }
 
         /// <summary>
@@ -160,7 +111,7 @@ namespace sedohr.tests
                 }
                 finally
                 {
-                    if (top() == arena)
+                    if (_fixture.top() == arena)
                     {
                         if (players.Players["player1"].CurrentWeapon.Genre != Weapon.weaponType.PISTOL)
                         {
@@ -594,32 +545,32 @@ namespace sedohr.tests
                 Func<string, Message> message = GuiManager.getSingleton.getMessage;
                 SortedDictionary<string, Sprite> hud = field<SortedDictionary<string, Sprite>>(arena, "_hudItems");
 
-                press(input, "pause");
-                Assert.IsType<PauseGameState>(top());
+                _fixture.press("pause");
+                Assert.IsType<PauseGameState>(_fixture.top());
                 Assert.True(message("pauseresume").visible);
                 Assert.Equal(Color.Red, message("pauseresume").color);
                 Assert.False(hud["player1avatar"].Visible);
 
-                press(input, "pause");
-                Assert.Same(arena, top());
+                _fixture.press("pause");
+                Assert.Same(arena, _fixture.top());
                 Assert.False(message("pauseresume").visible);
                 Assert.True(hud["player1avatar"].Visible);
 
-                press(input, "pause");
-                press(input, "down");
+                _fixture.press("pause");
+                _fixture.press("down");
                 Assert.Equal(Color.Red, message("pausehelp").color);
-                press(input, "pause");
-                Assert.IsType<HelpGameState>(top());
+                _fixture.press("pause");
+                Assert.IsType<HelpGameState>(_fixture.top());
                 Assert.False(message("pausehelp").visible);
                 Assert.True(message("back").visible);
 
-                press(input, "pause");
-                Assert.IsType<PauseGameState>(top());
+                _fixture.press("pause");
+                Assert.IsType<PauseGameState>(_fixture.top());
                 Assert.False(message("back").visible);
                 Assert.True(message("pausehelp").visible);
-                press(input, "up");
-                press(input, "pause");
-                Assert.Same(arena, top());
+                _fixture.press("up");
+                _fixture.press("pause");
+                Assert.Same(arena, _fixture.top());
             });
         }
 
@@ -635,17 +586,17 @@ namespace sedohr.tests
                 victim.HealthPoints = 4;
 
                 fire(arena, input, victim.Entity.PhysicsBody.Position);
-                stepUntil(arena, () => top() != arena, 20);
+                stepUntil(arena, () => _fixture.top() != arena, 20);
                 Assert.Equal(10, winner.Kills);
-                Assert.IsType<WinGameState>(top());
+                Assert.IsType<WinGameState>(_fixture.top());
                 Message text = GuiManager.getSingleton.getMessage("wininfo");
                 Assert.True(text.visible);
                 Assert.Equal("CONGRATULATIONS Player One!!!", text.text);
                 Assert.Equal(new Color(PlayerManager.PLAYER_ONE_COLOR), text.color);
-                Assert.Equal(PlayerManager.PLAYER_ONE_COLOR, field<SortedDictionary<string, Sprite>>(top(), "_winItems")["winimage"].Color);
+                Assert.Equal(PlayerManager.PLAYER_ONE_COLOR, field<SortedDictionary<string, Sprite>>(_fixture.top(), "_winItems")["winimage"].Color);
                 Assert.True(GuiManager.getSingleton.getMessage("winexit").visible);
 
-                press(input, "pause");
+                _fixture.press("pause");
                 Assert.True(manager.Shutdown);
                 Assert.Empty(field<Stack<GameState>>(manager, "_stateStack"));
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
-using System.Reflection;
 using System.Xml.Linq;
 using Microsoft.Xna.Framework;
 using FarseerGames.FarseerPhysics.Collisions;
@@ -16,6 +15,7 @@ using melnefen.physics;
 using sedohr.objects;
 using SedohrProcessorLib;
 using Xunit;
+using static sedohr.tests.GameFixture;
 
 namespace sedohr.tests
 {
@@ -42,11 +42,6 @@ namespace sedohr.tests
         private static T load<T>(string asset)
         {
             return GraphicsCore.getSingleton.Content.Load<T>(asset);
-        }
-
-        private static T field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
         }
 
         private static float[] numbers(XElement e)

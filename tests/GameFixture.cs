@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
+using rhodes.input;
+using sedohr.player;
 using Xunit;
 
 namespace sedohr.tests
@@ -38,6 +42,70 @@ namespace sedohr.tests
         internal GameStateManager Manager
         {
             get { return (GameStateManager)typeof(SedohrGame).GetField("gameStateManager", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(Game); }
+        }
+
+        /// <summary>
+        /// The state on top of the manager's stack.
+        /// </summary>
+        internal GameState top()
+        {
+            return field<Stack<GameState>>(Manager, "_stateStack").Peek();
+        }
+
+        /// <summary>
+        /// One update of the top state with the menu player's button just pressed, then that
+        /// player's input put back as it was.
+        /// </summary>
+        internal void press(string button)
+        {
+            Input input = Manager.getInput();
+            int player = (int)Manager.PlayerControllingMenu;
+            InputState current = input.current[player], previous = input.previous[player];
+            object pressed = current, released = previous;
+            typeof(InputState).GetField(button).SetValue(pressed, ButtonState.Pressed);
+            typeof(InputState).GetField(button).SetValue(released, ButtonState.Released);
+            input.current[player] = (InputState)pressed;
+            input.previous[player] = (InputState)released;
+            top().update(frame());
+            input.current[player] = current;
+            input.previous[player] = previous;
+        }
+
+        /// <summary>
+        /// Updates the state for the given number of sixtieth-of-a-second frames.
+        /// </summary>
+        internal static void step(GameState state, int frames)
+        {
+            for (int i = 0; i < frames; i++)
+            {
+                state.update(frame());
+            }
+        }
+
+        /// <summary>
+        /// The name of the player's current state.
+        /// </summary>
+        internal static string state(Player player)
+        {
+            return field<PlayerState>(player, "_currentState").Name;
+        }
+
+        /// <summary>
+        /// A private instance field of the object, declared by its type or a base type.
+        /// </summary>
+        internal static T field<T>(object owner, string name)
+        {
+            for (Type type = owner.GetType(); type != null; type = type.BaseType)
+            {
+                FieldInfo info = type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.DeclaredOnly);
+                if (info != null) return (T)info.GetValue(owner);
+            }
+            throw new MissingFieldException(name);
+        }
+
+        internal static T staticField<T>(Type type, string name)
+        {
+            return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
         /// <summary>

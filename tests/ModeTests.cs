@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using FarseerGames.FarseerPhysics.Collisions;
@@ -13,6 +12,7 @@ using sedohr.objects;
 using sedohr.player;
 using sedohr.weapon;
 using Xunit;
+using static sedohr.tests.GameFixture;
 
 namespace sedohr.tests
 {
@@ -30,16 +30,6 @@ namespace sedohr.tests
         public ModeTests(GameFixture fixture)
         {
             _fixture = fixture;
-        }
-
-        private static T field<T>(object owner, string name)
-        {
-            return (T)owner.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
-        }
-
-        private GameState top()
-        {
-            return field<Stack<GameState>>(_fixture.Manager, "_stateStack").Peek();
         }
 
         /// <summary>
@@ -110,10 +100,7 @@ namespace sedohr.tests
 
         private void step(GameState mode, int frames)
         {
-            for (int i = 0; i < frames; i++)
-            {
-                mode.update(GameFixture.frame());
-            }
+            GameFixture.step(mode, frames);
             _fixture.Manager.run();
         }
 
@@ -164,18 +151,18 @@ namespace sedohr.tests
                 input.current[0].pause = ButtonState.Pressed;
                 input.previous[0].pause = ButtonState.Released;
                 step(mode, 1);
-                Assert.IsType<PauseGameState>(top());
+                Assert.IsType<PauseGameState>(_fixture.top());
                 Assert.All(hud.Values, sprite => Assert.False(sprite.Visible));
                 _fixture.Manager.popGameState();
-                Assert.Same(mode, top());
+                Assert.Same(mode, _fixture.top());
 
                 input.current[0].pause = ButtonState.Released;
                 players["player2"].Kills = MinotroGameState.WIN_COUNT;
                 step(mode, 1);
                 players["player2"].Kills = 0;
-                Assert.IsType<WinGameState>(top());
+                Assert.IsType<WinGameState>(_fixture.top());
                 _fixture.Manager.popGameState();
-                Assert.Same(mode, top());
+                Assert.Same(mode, _fixture.top());
             });
         }
 

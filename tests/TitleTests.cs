@@ -30,36 +30,14 @@ namespace sedohr.tests
             get { return _fixture.Manager; }
         }
 
-        private GameState top()
-        {
-            Stack<GameState> stack = (Stack<GameState>)typeof(GameStateManager)
-                .GetField("_stateStack", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(manager);
-            return stack.Peek();
-        }
-
         /// <summary>
-        /// One frame with the button just pressed: the top state updates and the manager draws it,
-        /// then the menu player's input is put back as it was.
+        /// One frame with the menu player's button just pressed: the top state updates, then the
+        /// manager draws it.
         /// </summary>
         private void press(string button)
         {
-            Input input = manager.getInput();
-            int player = (int)manager.PlayerControllingMenu;
-            InputState current = input.current[player];
-            InputState previous = input.previous[player];
-            FieldInfo field = typeof(InputState).GetField(button);
-            object pressed = current;
-            object released = previous;
-            field.SetValue(pressed, ButtonState.Pressed);
-            field.SetValue(released, ButtonState.Released);
-            input.current[player] = (InputState)pressed;
-            input.previous[player] = (InputState)released;
-
-            top().update(GameFixture.frame());
+            _fixture.press(button);
             manager.run();
-
-            input.current[player] = current;
-            input.previous[player] = previous;
         }
 
         private static Message message(string name)
@@ -79,7 +57,7 @@ namespace sedohr.tests
         /// </summary>
         private void assertTitle(string red)
         {
-            Assert.IsType<TitleGameState>(top());
+            Assert.IsType<TitleGameState>(_fixture.top());
             Assert.True(sprite(TitleGameState.GAME_STATE_NAME).Visible);
             foreach (string entry in MENU)
             {
@@ -124,7 +102,7 @@ namespace sedohr.tests
             {
                 press("down");
                 press("pause");
-                Assert.IsType<HelpGameState>(top());
+                Assert.IsType<HelpGameState>(_fixture.top());
                 assertTitleHidden();
                 Assert.True(sprite("helpbackground").Visible);
                 Assert.True(sprite("helpcontroller").Visible);
@@ -149,7 +127,7 @@ namespace sedohr.tests
                 press("down");
                 press("down");
                 press("pause");
-                Assert.IsType<CreditGameState>(top());
+                Assert.IsType<CreditGameState>(_fixture.top());
                 assertTitleHidden();
                 Assert.True(sprite("creditbackground").Visible);
                 Assert.True(message("creditinfo").visible);
