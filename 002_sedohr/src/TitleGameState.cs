@@ -34,11 +34,6 @@ namespace sedohr
 
         private Input _input;
 
-        /// <summary>
-        /// Escape still held from the state that was left with it; it must not quit the game too.
-        /// </summary>
-        private bool _escapeHeld;
-
         public TitleGameState(GameStateManager parent)
             : base(parent)
         {
@@ -154,7 +149,6 @@ namespace sedohr
         public override void resume()
         {
             _pause = false;
-            _escapeHeld = Keyboard.GetState().IsKeyDown(Keys.Escape);
             foreach (Sprite titleSprite in _titleItems.Values)
             {
                 titleSprite.Visible = true;
@@ -306,12 +300,11 @@ namespace sedohr
             }
 
             cur = Keyboard.GetState();
-            if (cur.IsKeyDown(Keys.Escape) && !_escapeHeld)
+            if (cur.IsKeyDown(Keys.Escape))
             {
                 Console.Out.WriteLine(GAME_STATE_NAME + " escape");
                 _parent.shutdown();
             }
-            _escapeHeld = _escapeHeld && cur.IsKeyDown(Keys.Escape);
         }
 
         public override void shutdown()
