@@ -103,14 +103,14 @@ namespace sedohr.tests
         }
 
         /// <summary>
-        /// Particles live about 10 s, one size and colour, not moving.
+        /// Particles live 10 s, one size and colour, not moving.
         /// </summary>
         private static PointEmitter emitter(float particlesPerSec, short particleAmount, float emitLifetime)
         {
             Vector2 size = Vector2.One;
             Vector4 color = Vector4.One;
             return new PointEmitter(Vector2.Zero, SpriteBlendMode.Additive, MAP, 1, particlesPerSec, particleAmount, emitLifetime,
-                                    10f, 0.001f, 0, 0, 0, 0, 0, size, size, size, size, 0, 0, 0, 0, color, color, color, color);
+                                    10f, 0, 0, 0, 0, 0, 0, size, size, size, size, 0, 0, 0, 0, color, color, color, color);
         }
 
         private static Particle[] particles(Emitter e)
@@ -200,7 +200,7 @@ namespace sedohr.tests
                 SpriteMap map = SpriteResourceManager.getSingleton.load(MAP);
                 SortedDictionary<string, SimpleEntity> entities = new SortedDictionary<string, SimpleEntity>();
                 Dictionary<string, Body> bodies = new Dictionary<string, Body>();
-                foreach (string part in new[] { "etHull", "etWing", "etFin", "etGun", "etTail" })
+                foreach (string part in new[] { "etHull", "etWing", "etHullFin", "etGun", "etTail" })
                 {
                     Body body = BodyFactory.Instance.CreateRectangleBody(sim, 1, 1, 1);
                     body.IsStatic = true;
@@ -208,9 +208,10 @@ namespace sedohr.tests
                     bodies[part] = body;
                     entities[part] = new SimpleEntity(part, new PhysicsBody(part, body, new List<Geom>()), new Sprite(part, map));
                 }
-                // The hull is the first body of one joint of each kind and the second of the other.
+                // The hull is the first body of one joint of each kind and the second of the other;
+                // the fin's name holds the hull's.
                 Joint hullWing = JointFactory.Instance.CreateRevoluteJoint(sim, bodies["etHull"], bodies["etWing"], Vector2.Zero);
-                Joint finHull = JointFactory.Instance.CreateAngleJoint(sim, bodies["etFin"], bodies["etHull"]);
+                Joint finHull = JointFactory.Instance.CreateAngleJoint(sim, bodies["etHullFin"], bodies["etHull"]);
                 Joint hullGun = JointFactory.Instance.CreateAngleJoint(sim, bodies["etHull"], bodies["etGun"]);
                 Joint tailHull = JointFactory.Instance.CreateRevoluteJoint(sim, bodies["etTail"], bodies["etHull"], Vector2.Zero);
                 Joint gunTail = JointFactory.Instance.CreateRevoluteJoint(sim, bodies["etGun"], bodies["etTail"], Vector2.Zero);
@@ -218,7 +219,7 @@ namespace sedohr.tests
                 {
                     { "etHull", new List<Joint> { hullWing, finHull, hullGun, tailHull } },
                     { "etWing", new List<Joint> { hullWing } },
-                    { "etFin", new List<Joint> { finHull } },
+                    { "etHullFin", new List<Joint> { finHull } },
                     { "etGun", new List<Joint> { hullGun, gunTail } },
                     { "etTail", new List<Joint> { gunTail, tailHull } }
                 };
@@ -226,7 +227,7 @@ namespace sedohr.tests
 
                 List<SimpleEntity> loose = ship.seperate("etHull");
 
-                Assert.Equal(new[] { "etWing", "etFin", "etHull" }, loose.Select(x => x.Name));
+                Assert.Equal(new[] { "etWing", "etHullFin", "etHull" }, loose.Select(x => x.Name));
                 foreach (SimpleEntity simple in loose)
                 {
                     Assert.Equal(simple.Name, simple.PhysicsBody.Body.Tag);
@@ -238,6 +239,41 @@ namespace sedohr.tests
                 Assert.All(joints.Values, list => Assert.Equal(new[] { gunTail }, list));
                 List<Joint> simulated = field<List<Joint>>(typeof(PhysicsSimulator), sim, "_joints");
                 Assert.Equal(new[] { gunTail }, simulated.Intersect(new[] { hullWing, finHull, hullGun, tailHull, gunTail }));
+            });
+        }
+
+        /// <summary>
+        /// The top left pixel the message covers when drawn alone.
+        /// </summary>
+        private static Point drawnCorner(Message message)
+        {
+            GraphicsDevice device = GraphicsCore.getSingleton.Graphics.GraphicsDevice;
+            using (RenderTarget2D target = new RenderTarget2D(device, 400, 200))
+            {
+                device.SetRenderTarget(target);
+                device.Clear(Color.Transparent);
+                GraphicsCore.getSingleton.SpriteBatch.Begin();
+                message.render();
+                GraphicsCore.getSingleton.SpriteBatch.End();
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[400 * 200];
+                target.GetData(pixels);
+                int[] drawn = Enumerable.Range(0, pixels.Length).Where(i => pixels[i].A > 0).ToArray();
+                return new Point(drawn.Min(i => i % 400), drawn.Min(i => i / 400));
+            }
+        }
+
+        [Fact]
+        public void ScaledTextStartsAtItsPosition()
+        {
+            _fixture.run(() =>
+            {
+                Point plain = drawnCorner(new Message("Hi", new Vector2(50, 25), Color.White, "ug", "enginetest_plain"));
+                Message scaled = new Message("Hi", new Vector2(50, 25), Color.White, "ug", "enginetest_scaled");
+                scaled.scale = 2f;
+                Point corner = drawnCorner(scaled);
+                // Only the glyph's own offset within its cell doubles.
+                Assert.Equal(new Point(2 * plain.X - 50, 2 * plain.Y - 25), corner);
             });
         }
 

@@ -82,7 +82,7 @@ namespace melnefen.engine
                     String f = (String)((RevoluteJoint)j).Body1.Tag;
                     // Body tags may hold a longer path. The text after the last '/' is taken as
                     // the neighbour's key; for example, a tag of "ship/wing" gives "wing".
-                    if (f.Contains(s))
+                    if (f.Substring(f.LastIndexOf('/') + 1) == s)
                     {
                         f = (String)((RevoluteJoint)j).Body2.Tag;
                     }
@@ -103,7 +103,7 @@ namespace melnefen.engine
                 else if (j.GetType() == typeof(AngleJoint))
                 {
                     String sec = (String)((AngleJoint)j).Body1.Tag;
-                    if (sec.Contains(s))
+                    if (sec.Substring(sec.LastIndexOf('/') + 1) == s)
                     {
                         sec = (String)((AngleJoint)j).Body2.Tag;
                     }

@@ -17,6 +17,7 @@ namespace melnefen.graphics
         public CompositeChain()
         {
             _chain = new List<Composite>();
+            _compositeMap = new SortedDictionary<string, Composite>();
         }
 
         public void render()

@@ -76,7 +76,7 @@ namespace melnefen.graphics.particles.emitters
                             _currentIndex++;
                         }
                     }
-                    _totalElapsedTime = 0;
+                    _totalElapsedTime -= _tempAmount / _particlesPerSec;
                 }
             }
         }

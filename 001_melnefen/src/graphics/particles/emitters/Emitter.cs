@@ -178,7 +178,7 @@ namespace melnefen.graphics.particles.emitters
             _particles[index].currentLife = 0.0f;
 
             // PARTICLE LIFETIME
-            _particles[index].lifetime = _particleLifetime + (float)(_randomizer.NextDouble() * 100) % _particleLifeRandomizer;
+            _particles[index].lifetime = _particleLifetime + calcRandomVal(0, _particleLifeRandomizer);
 
             // PARTICLE SIZE
             _particles[index].startSize = new Vector2(calcRandomVal(_minStartSize.X, _maxStartSize.X), calcRandomVal(_minStartSize.Y, _maxStartSize.Y)); ;

@@ -77,9 +77,9 @@ namespace melnefen.graphics.particles.emitters
                             _currentIndex++;
                         }
                     }
-                    // Time is reset only after emitting, so the fractional remainder of a particle
-                    // is discarded.
-                    _totalElapsedTime = 0;
+                    // Only the time of the particles emitted is taken off, so the fractional
+                    // remainder of a particle carries over to the next call.
+                    _totalElapsedTime -= _tempAmount / _particlesPerSec;
                 }
             }
         }

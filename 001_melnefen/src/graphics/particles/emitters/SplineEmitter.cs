@@ -172,8 +172,8 @@ namespace melnefen.graphics.particles.emitters
                         _currentIndex++;
                     }
 
-                    // _tempAmount has to be calculated based most recently on the value of _totalElapsedTime
-                    _totalElapsedTime = 0.0f;
+                    // Only the time of the particles written is taken off; the fraction carries over
+                    _totalElapsedTime -= _tempAmount / _particlesPerSec;
                 }
             }
         }

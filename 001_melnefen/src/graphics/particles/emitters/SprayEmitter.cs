@@ -133,22 +133,22 @@ namespace melnefen.graphics.particles.emitters
                             _currentIndex++;
                         }
                     }
-                    // The accumulated time is zeroed after spawning, so the fractional part under
-                    // one particle is dropped rather than carried.
-                    _totalElapsedTime = 0.0f;
+                    // Only the time of the particles spawned is taken off, so the fractional part
+                    // under one particle is carried rather than dropped.
+                    _totalElapsedTime -= _tempAmount / _particlesPerSec;
                 }
             }
         }
 
         /// <summary>
-        /// Offsets each axis by up to the spray range in either direction; the modulo folds a value
-        /// up to 10000 into that range, and Next(2)*2-1 picks the sign as -1 or +1.
+        /// Offsets each axis by up to the spray range in either direction: a random fraction of that
+        /// range, where a range of zero gives no offset, and Next(2)*2-1 picks the sign as -1 or +1.
         /// </summary>
         private void calcPosition( )
         {
             _tempPos = new Vector2(
-                _emitterPosition.X + ( ( float )( _randomizer.NextDouble( ) * 10000 ) % _sprayRange.X * ( ( _randomizer.Next( 2 ) * 2 ) - 1 ) ),
-                _emitterPosition.Y + ( ( float )( _randomizer.NextDouble( ) * 10000 ) % _sprayRange.Y * ( ( _randomizer.Next( 2 ) * 2 ) - 1 ) )
+                _emitterPosition.X + ( ( float )_randomizer.NextDouble( ) * _sprayRange.X * ( ( _randomizer.Next( 2 ) * 2 ) - 1 ) ),
+                _emitterPosition.Y + ( ( float )_randomizer.NextDouble( ) * _sprayRange.Y * ( ( _randomizer.Next( 2 ) * 2 ) - 1 ) )
             );
         }
 
