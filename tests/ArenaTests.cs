@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using FarseerGames.FarseerPhysics;
+using FarseerGames.FarseerPhysics.Collisions;
+using FarseerGames.FarseerPhysics.Dynamics;
+using FarseerGames.FarseerPhysics.Enums;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using melnefen.graphics;
@@ -137,6 +141,47 @@ namespace sedohr.tests
                 Assert.True(player.Entity.PhysicsBody.Position.X < start - 30);
                 Assert.Equal("backward", player.Entity.Sprite.CurrentAnimation);
                 Assert.Equal("OnGround", state(player));
+            });
+        }
+
+        [Fact]
+        public void HeldF11TogglesFullScreenOncePerPress()
+        {
+            inArena((arena, players, input) => assertF11TogglesOncePerPress(arena));
+        }
+
+        [Fact]
+        public void WalksAlongASlopeNotIntoIt()
+        {
+            inArena((arena, players, input) =>
+            {
+                PhysicsSimulator sim = PhysicsManager.getSingleton.PhysicsSimulator;
+                Body slope = BodyFactory.Instance.CreateRectangleBody(sim, 300, 40, 1);
+                slope.IsStatic = true;
+                slope.Position = new Vector2(1100, 1100);
+                slope.Rotation = 0.08f;
+                Geom surface = GeomFactory.Instance.CreateRectangleGeom(sim, slope, 300, 40);
+                surface.CollisionCategories = CollisionCategories.Cat5;
+                surface.Tag = "arenatest_slope";
+                try
+                {
+                    Player player = players.Players["player1"];
+                    player.Entity.PhysicsBody.Body.Position = new Vector2(1100, 1030);
+                    step(arena, 60);
+                    Assert.Equal("OnGround", state(player));
+
+                    input.current[0].right = ButtonState.Pressed;
+                    player.handle();
+                    Vector2 force = player.Entity.PhysicsBody.Body.Force;
+                    player.Entity.PhysicsBody.Body.ClearForce();
+                    Vector2 up = new Vector2((float)Math.Sin(slope.Rotation), -(float)Math.Cos(slope.Rotation));
+                    Assert.True(force.X > 0);
+                    Assert.InRange(Vector2.Dot(Vector2.Normalize(force), up), -0.01f, 0.01f);
+                }
+                finally
+                {
+                    slope.Enabled = false;
+                }
             });
         }
 

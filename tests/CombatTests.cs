@@ -173,6 +173,25 @@ namespace sedohr.tests
         }
 
         [Fact]
+        public void PistolFiresNothingWhileAllItsProjectilesAreInFlight()
+        {
+            inArena((arena, players, input) =>
+            {
+                Vector2 from = players.Players["player1"].Entity.PhysicsBody.Position + new Vector2(0, -100);
+                for (int i = 0; i < 20; i++)
+                {
+                    shoot(Weapon.weaponType.PISTOL, from, from + new Vector2(0, -1000));
+                }
+                Func<int> flying = () => ProjectileManager.getSingleton.PistolProjectiles.Values.Count(p => p.Active && p.Name.StartsWith("player1 "));
+                Assert.Equal(20, flying());
+
+                fire(arena, input, from + new Vector2(0, -1000));
+                step(arena, 1);
+                Assert.Equal(20, flying());
+            });
+        }
+
+        [Fact]
         public void RocketPushesItsShooterBackAcceleratesAndExplodesWithASplashAndKnockBack()
         {
             inArena((arena, players, input) =>
@@ -270,7 +289,10 @@ namespace sedohr.tests
                 SortedDictionary<string, Message> hud = field<SortedDictionary<string, Message>>(arena, "_hudMsgItems");
                 ParticleEngine death = field<ParticleEngine>(victim, "_deathEffect");
                 ParticleEngine spawn = field<ParticleEngine>(field<Dictionary<string, PlayerState>>(victim, "_states")["Dead"], "_spawnEffect");
-                players.SpawnpointTimers[5] = 10;
+                for (int i = 0; i < players.SpawnpointTimers.Count; i++)
+                {
+                    players.SpawnpointTimers[i] = i == 2 ? 0 : 10;
+                }
                 victim.HealthPoints = 4;
 
                 fire(arena, input, victim.Entity.PhysicsBody.Position);
@@ -287,11 +309,33 @@ namespace sedohr.tests
                 step(arena, 300);
                 Assert.Equal("Dead", state(victim));
                 stepUntil(arena, () => state(victim) != "Dead", 20);
-                Assert.Equal(players.RespawnPoints[0], victim.Entity.PhysicsBody.Position);
-                Assert.True(players.SpawnpointTimers[0] > 0);
+                Assert.Equal(players.RespawnPoints[2], victim.Entity.PhysicsBody.Position);
+                Assert.True(players.SpawnpointTimers[2] > 0);
                 Assert.Equal(100, victim.HealthPoints);
                 Assert.True(victim.Entity.Sprite.Visible);
                 Assert.True(active(spawn));
+            });
+        }
+
+        [Fact]
+        public void RespawnPointsAreDrawnAmongAllThatAreFree()
+        {
+            inArena((arena, players, input) =>
+            {
+                Player player = players.Players["player3"];
+                HashSet<Vector2> used = new HashSet<Vector2>();
+                for (int i = 0; i < 12; i++)
+                {
+                    for (int t = 0; t < players.SpawnpointTimers.Count; t++)
+                    {
+                        players.SpawnpointTimers[t] = 0;
+                    }
+                    player.changeState("Dead");
+                    player.changeState("OnGround");
+                    used.Add(player.Entity.PhysicsBody.Position);
+                }
+                Assert.Subset(new HashSet<Vector2>(players.RespawnPoints), used);
+                Assert.True(used.Count > 1);
             });
         }
 
@@ -496,6 +540,32 @@ namespace sedohr.tests
                     Assert.Equal("Dead", state(player));
                 }
                 Assert.Equal(2, player.Deaths);
+            });
+        }
+
+        [Fact]
+        public void UntaggedGeometryTouchingAPlayerOrALevelLaserIsPassedOver()
+        {
+            inArena((arena, players, input) =>
+            {
+                PhysicsSimulator sim = PhysicsManager.getSingleton.PhysicsSimulator;
+                List<Body> untagged = new List<Body>();
+                foreach (Vector2 at in new[] { players.Players["player3"].Entity.PhysicsBody.Position, EntityManager.getSingleton.getSimple("level_laser1").PhysicsBody.Position })
+                {
+                    Body body = BodyFactory.Instance.CreateRectangleBody(sim, 20, 20, 1);
+                    body.Position = at;
+                    FarseerGames.FarseerPhysics.Collisions.GeomFactory.Instance.CreateRectangleGeom(sim, body, 20, 20);
+                    untagged.Add(body);
+                }
+                try
+                {
+                    step(arena, 1);
+                    Assert.Equal(100, players.Players["player3"].HealthPoints);
+                }
+                finally
+                {
+                    untagged.ForEach(body => body.Enabled = false);
+                }
             });
         }
 

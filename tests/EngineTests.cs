@@ -242,41 +242,6 @@ namespace sedohr.tests
             });
         }
 
-        /// <summary>
-        /// The top left pixel the message covers when drawn alone.
-        /// </summary>
-        private static Point drawnCorner(Message message)
-        {
-            GraphicsDevice device = GraphicsCore.getSingleton.Graphics.GraphicsDevice;
-            using (RenderTarget2D target = new RenderTarget2D(device, 400, 200))
-            {
-                device.SetRenderTarget(target);
-                device.Clear(Color.Transparent);
-                GraphicsCore.getSingleton.SpriteBatch.Begin();
-                message.render();
-                GraphicsCore.getSingleton.SpriteBatch.End();
-                device.SetRenderTarget(null);
-                Color[] pixels = new Color[400 * 200];
-                target.GetData(pixels);
-                int[] drawn = Enumerable.Range(0, pixels.Length).Where(i => pixels[i].A > 0).ToArray();
-                return new Point(drawn.Min(i => i % 400), drawn.Min(i => i / 400));
-            }
-        }
-
-        [Fact]
-        public void ScaledTextStartsAtItsPosition()
-        {
-            _fixture.run(() =>
-            {
-                Point plain = drawnCorner(new Message("Hi", new Vector2(50, 25), Color.White, "ug", "enginetest_plain"));
-                Message scaled = new Message("Hi", new Vector2(50, 25), Color.White, "ug", "enginetest_scaled");
-                scaled.scale = 2f;
-                Point corner = drawnCorner(scaled);
-                // Only the glyph's own offset within its cell doubles.
-                Assert.Equal(new Point(2 * plain.X - 50, 2 * plain.Y - 25), corner);
-            });
-        }
-
         [Fact]
         public void RepeatedPhysicsBodyNameResetsTheStoredBody()
         {

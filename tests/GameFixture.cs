@@ -83,6 +83,27 @@ namespace sedohr.tests
         }
 
         /// <summary>
+        /// Holds F11 down, as the keyboard reports it, through two frames of the state, twice
+        /// with a frame between: full screen is toggled once a press, on and back off. Full
+        /// screen here covers the desktop: a display mode switch under Xvfb can hang SDL's quit.
+        /// </summary>
+        internal static void assertF11TogglesOncePerPress(GameState state)
+        {
+            List<Keys> keys = staticField<List<Keys>>(typeof(Keyboard), "_keys");
+            GraphicsDeviceManager graphics = melnefen.graphics.GraphicsCore.getSingleton.Graphics;
+            graphics.HardwareModeSwitch = false;
+            bool windowed = graphics.IsFullScreen;
+            for (int press = 1; press <= 2; press++)
+            {
+                keys.Add(Keys.F11);
+                step(state, 2);
+                keys.Remove(Keys.F11);
+                step(state, 1);
+                Assert.Equal(press == 1 ? !windowed : windowed, graphics.IsFullScreen);
+            }
+        }
+
+        /// <summary>
         /// The name of the player's current state.
         /// </summary>
         internal static string state(Player player)

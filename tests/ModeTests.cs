@@ -163,6 +163,8 @@ namespace sedohr.tests
                 Assert.IsType<WinGameState>(_fixture.top());
                 _fixture.Manager.popGameState();
                 Assert.Same(mode, _fixture.top());
+
+                GameFixture.assertF11TogglesOncePerPress(mode);
             });
         }
 
@@ -193,6 +195,8 @@ namespace sedohr.tests
                 Assert.Equal(MOUSE, field<Sprite>(mode, "mouseCursor").Position);
                 Assert.Equal(new Vector2(-550, -350), Camera2D.getSingleton.Position);
                 Assert.Equal(0.4f, Camera2D.getSingleton.Zoom);
+
+                GameFixture.assertF11TogglesOncePerPress(mode);
             });
         }
     }

@@ -76,6 +76,12 @@ namespace sedohr.tests
         }
 
         [Fact]
+        public void HeldF11TogglesFullScreenOncePerPress()
+        {
+            _fixture.run(() => GameFixture.assertF11TogglesOncePerPress(_fixture.top()));
+        }
+
+        [Fact]
         public void ArrowsMoveTheRedHighlightAndWrapBothWays()
         {
             _fixture.run(() =>

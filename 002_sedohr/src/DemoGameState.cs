@@ -30,6 +30,7 @@ namespace sedohr
 
         // Input
         private Input input;
+        private KeyboardState _previousKeys;
 
         // Extras
         private ObjectManager objectManager;
@@ -431,7 +432,7 @@ namespace sedohr
                                          Color.Orange,
                                          "ug",
                                          "player" + (i + 1) + "HUDname");
-				GuiManager.getSingleton.load("player" + i + "HUDname", hudMessage);
+				GuiManager.getSingleton.load("player" + (i + 1) + "HUDname", hudMessage);
                 switch( i + 1 )
                 {
                 case 1:
@@ -577,8 +578,8 @@ namespace sedohr
             if (background.Rotation <= -360)
                 background.Rotation += 360;
 
-            // Any player with at least MAX_KILL_COUNT kills is handed to the win state, and that
-            // state is pushed on top of this one.
+            // The first player with at least MAX_KILL_COUNT kills is handed to the win state, and
+            // that state is pushed on top of this one, once.
             foreach (Player player in playerManager.Players.Values)
             {
                 if (player.Kills >= MAX_KILL_COUNT)
@@ -586,6 +587,7 @@ namespace sedohr
                     WinGameState winGame = (WinGameState)_parent.getGameState(WinGameState.GAME_STATE_NAME);
                     winGame.setWinningPlayerInfo(player);
                     _parent.pushGameState(_parent.getGameState(WinGameState.GAME_STATE_NAME));
+                    break;
                 }
             }
 
@@ -593,11 +595,12 @@ namespace sedohr
                 //update the fullscreen button
                 KeyboardState StateKeyboard = Keyboard.GetState();
                 // F11 is read straight from the keyboard each update, separately from the
-                // per-player input.
-                if( StateKeyboard.IsKeyDown( Keys.F11 ) )
+                // per-player input, and toggles once a press.
+                if( StateKeyboard.IsKeyDown( Keys.F11 ) && _previousKeys.IsKeyUp( Keys.F11 ) )
                 {
                     GraphicsCore.getSingleton.Graphics.ToggleFullScreen();
                 }
+                _previousKeys = StateKeyboard;
 
                 //Close the game
                 if( Keyboard.GetState().IsKeyDown( Keys.Escape ) )

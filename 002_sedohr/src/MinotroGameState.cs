@@ -219,8 +219,8 @@ namespace sedohr
                 background.Rotation += 360;
             }
 
-			// Every player at or above the limit pushes the win state, so two such players in one
-			// frame push it twice, the last one's info winning.
+			// The first player at or above the limit pushes the win state, once, even when two
+			// reach it in one frame.
 			WinGameState winState;
 			foreach (Player player in playerManager.Players.Values)
 			{
@@ -231,6 +231,7 @@ namespace sedohr
 					winState = (WinGameState)_parent.getGameState(WinGameState.GAME_STATE_NAME);
 					winState.setWinningPlayerInfo(player);
 					_parent.pushGameState(_parent.getGameState(WinGameState.GAME_STATE_NAME));
+					break;
 				}
 			}
 
@@ -239,7 +240,7 @@ namespace sedohr
 
             //Keyboard Management
             KeyboardState state = Keyboard.GetState();
-            if (state.IsKeyDown(Keys.F11))
+            if (state.IsKeyDown(Keys.F11) && _previousKeys.IsKeyUp(Keys.F11))
             {
                 GraphicsCore.getSingleton.Graphics.ToggleFullScreen();
             }

@@ -39,6 +39,7 @@ namespace sedohr
         private Sprite mouseCursor;
         private Sprite background;
         private Input input;
+        private KeyboardState _previousKeys;
         private Light light1;
 
         //hold all the active objects in the game simple object,enemies, Blocks
@@ -232,12 +233,13 @@ namespace sedohr
             mouseCursor.Position = input.current[0].mousePosition;
             KeyboardState keyboard = Keyboard.GetState();
 
-            // The key state is read every frame, so holding F11 toggles full screen again on each
-            // frame it stays down.
-            if (keyboard.IsKeyDown(Keys.F11))
+            // The key state is read every frame and compared with the last, so holding F11
+            // toggles full screen once.
+            if (keyboard.IsKeyDown(Keys.F11) && _previousKeys.IsKeyUp(Keys.F11))
             {
                 GraphicsCore.getSingleton.Graphics.ToggleFullScreen();
             }
+            _previousKeys = keyboard;
             if (Keyboard.GetState().IsKeyDown(Keys.Escape))
             {
                 Console.Out.WriteLine(GAME_STATE_NAME + " escape");

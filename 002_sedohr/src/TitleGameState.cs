@@ -33,6 +33,7 @@ namespace sedohr
         private GameStateManager _gameStateManager;
 
         private Input _input;
+        private KeyboardState _previousKeys;
 
         public TitleGameState(GameStateManager parent)
             : base(parent)
@@ -293,11 +294,12 @@ namespace sedohr
             }
 
             cur = Keyboard.GetState();
-            if (cur.IsKeyDown(Keys.F11))
+            if (cur.IsKeyDown(Keys.F11) && _previousKeys.IsKeyUp(Keys.F11))
             {
-                // Polled as held, so holding F11 toggles full screen every frame.
+                // Edge-triggered, so holding F11 toggles full screen once.
                 GraphicsCore.getSingleton.Graphics.ToggleFullScreen();
             }
+            _previousKeys = cur;
 
             cur = Keyboard.GetState();
             if (cur.IsKeyDown(Keys.Escape))

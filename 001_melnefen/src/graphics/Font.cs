@@ -45,9 +45,9 @@ namespace melnefen.graphics
         {
             
             SpriteBatch spriteBatch = GraphicsCore.getSingleton.SpriteBatch;
-            // Positions are accumulated unscaled from the origin and multiplied by scale only when
-            // drawn, so spacing scales with the glyphs and the text starts at the origin.
-            Vector2 Position = Vector2.Zero;
+            // Positions are accumulated unscaled and multiplied by scale only when drawn, so
+            // spacing scales with the glyphs.
+            Vector2 Position = origin;
 
             int nTotalWidth = 0;
             char chPrev = '\0';
@@ -73,7 +73,7 @@ namespace melnefen.graphics
                     if (ch.width != 0 && ch.height != 0)
                     {
                         Rectangle rect = new Rectangle(ch.xPosition, ch.yPosition, ch.width, ch.height);
-                        spriteBatch.Draw(_images[ch.imageID], origin + Position * scale, rect, color, 0, Vector2.Zero, scale, SpriteEffects.None, 0);
+                        spriteBatch.Draw(_images[ch.imageID], Position * scale, rect, color, 0, Vector2.Zero, scale, SpriteEffects.None, 0);
                     }
                     nTotalWidth += ch.advancedWidth;
                     // The bearing was already added above, so subtracting it makes the net move

@@ -53,7 +53,7 @@ namespace sedohr.objects
             }
 
             // check that it is a projectile
-            if (!(((object)geometry2.Body.Tag).ToString()).Contains("projectile"))
+            if (!Convert.ToString(geometry2.Body.Tag).Contains("projectile"))
             {
                 return true;
             }
@@ -137,10 +137,10 @@ namespace sedohr.objects
                 return _active;
             }
 
-            // The value goes to the entity only; _active is not changed, so the getter keeps its
-            // old value.
+            // The value goes to the entity and is kept for the getter.
             set
             {
+                _active = value;
                 _compound.Active = value;
             }
         }

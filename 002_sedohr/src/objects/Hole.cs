@@ -168,7 +168,7 @@ namespace sedohr.objects
         public bool collisionCallback(Geom g1, Geom g2, ContactList contactList)
         {
             // Geometry tags name the players. Only the tags player1 to player4 deal damage.
-            string g2s = g2.Tag.ToString();
+            string g2s = Convert.ToString(g2.Tag);
             if (g2s.Equals("player1") || g2s.Equals("player2") || g2s.Equals("player3") || g2s.Equals("player4"))
             {
                 // 101 damage.

@@ -72,7 +72,7 @@ namespace sedohr.objects
 
         public bool collisionCallback(Geom g1, Geom g2, ContactList contactList)
         {
-            string strName = ((object)g2.Tag).ToString();
+            string strName = Convert.ToString(g2.Tag);
 
             // Only the tags "player1" to "player4" count as players.
             if (strName.Equals("player1") || strName.Equals("player2") || strName.Equals("player3") || strName.Equals("player4"))

@@ -97,16 +97,14 @@ namespace sedohr.objects
         /// <returns>The compound object</returns>
         public CompoundObject loadCompound(string filename)
         {
-            // Unlike loadSimple, the key is taken before the extension is cut, so "a/b.xml" is
-            // stored under "b.xml". Loading with and without the extension gives two different
-            // keys.
-            String name = filename.Substring(filename.LastIndexOf('/') + 1);
-
+            // As in loadSimple, the key is taken after the extension is cut, so "a/b.xml" is
+            // stored under "b".
             int index = filename.LastIndexOf('.');
             if (index != -1)
             {
                 filename = filename.Replace(filename.Substring(index), "");
             }
+            String name = filename.Substring(filename.LastIndexOf('/') + 1);
 
             if (_compounds.ContainsKey(name))
             {

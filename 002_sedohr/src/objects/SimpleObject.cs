@@ -64,7 +64,7 @@ namespace sedohr.objects
 
         public override bool collisionCallback(FarseerGames.FarseerPhysics.Collisions.Geom geometry1, FarseerGames.FarseerPhysics.Collisions.Geom geometry2, FarseerGames.FarseerPhysics.Collisions.ContactList contactList)
         {
-            string tag = geometry2.Tag.ToString();
+            string tag = Convert.ToString(geometry2.Tag);
 
             // Geom tags are names; only hits on this object from a tag containing both "player"
             // and "projectile" count.

@@ -78,12 +78,8 @@ namespace sedohr.player
             _time = 0;
 
             Random random = new Random();
-            // Next's upper bound is exclusive, so this never picks the last index; the value is
-            // overwritten just below in any case.
-            int spawnpoint = random.Next(0, _player.PlayerManager.SpawnpointTimers.Count - 1);
-
-            // !!! FORCES SPAWN POINT
-            spawnpoint = 5;
+            // Next's upper bound is exclusive, so any point may be picked.
+            int spawnpoint = random.Next(0, _player.PlayerManager.SpawnpointTimers.Count);
 
             Geom g = PhysicsManager.getSingleton.PhysicsSimulator.Collide(_player.PlayerManager.RespawnPoints[spawnpoint]);
             // Moves on, wrapping around, while the point's timer is running or it overlaps a Cat5

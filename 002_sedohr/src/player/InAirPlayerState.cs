@@ -64,7 +64,7 @@ namespace sedohr.player
                     {
                         // Uses the same ground test as OnGround, so entering and leaving the
                         // ground follow the same rule.
-                        if (Math.Abs(c.Normal.Y) == 1)
+                        if (c.Normal.Y == -1)
                         {
 
                             _player.Entity.Sprite.setAnimation("land", false);

@@ -23,7 +23,7 @@ namespace sedohr.player
             Name = "OnGround";
             // The move direction follows the slope of the ground; it is changed by
             // collisionCallback.
-            _moveVector = new Vector2(0.0f, 1.0f);
+            _moveVector = new Vector2(1.0f, 0.0f);
             jumpForce = new Vector2(0, -150000);
 
             _doneLanding = true;
@@ -176,7 +176,7 @@ namespace sedohr.player
                     // The direction is set at right angles to the contact normal, so the player
                     // moves along the slope.
                     _moveVector.X = Math.Abs(tmpContact.Normal.Y);
-                    _moveVector.Y = -tmpContact.Normal.X;
+                    _moveVector.Y = tmpContact.Normal.X;
                 }
             }
 

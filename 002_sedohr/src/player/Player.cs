@@ -319,7 +319,7 @@ namespace sedohr.player
                 return false;
             }
 
-            String attacker = g2.Tag.ToString();
+            String attacker = Convert.ToString(g2.Tag);
             if (attacker.Equals("player1") || attacker.Equals("player2") || attacker.Equals("player3") || attacker.Equals("player4"))
             {
                 return false;
@@ -506,8 +506,8 @@ namespace sedohr.player
                 if (_currentState.Name != "Dead")
                 {
                     _deaths++;
-                    // changeState clears _lastHitBy, so the last attacker gets credit only if the
-                    // fall happens before any other state change.
+                    // changeState clears _lastHitBy on landing, so the last attacker gets credit
+                    // only if the fall happens before the player is back on the ground.
                     if (_lastHitBy != null)
                     {
                         ProjectileManager.getSingleton.killed(_lastHitBy);
@@ -665,9 +665,10 @@ namespace sedohr.player
 
         public void changeState(String stateName)
         {
-            // _lastHitBy is cleared on every request, even for an unknown state name, which is
-            // otherwise ignored.
-            _lastHitBy = null;
+            // _lastHitBy is cleared when the player is back on the ground, landed or respawned,
+            // so a hit that knocks it into the air still credits a fall out of the arena. An
+            // unknown state name is ignored.
+            if (stateName == "OnGround") _lastHitBy = null;
 
             if (!_states.ContainsKey(stateName))
             {

@@ -265,7 +265,7 @@ namespace sedohr.weapon
         public bool projectileAnythingCollisionHandler(Geom g1, Geom g2, ContactList cl)
         {
             //Make sure at least one of these two thingies are a projectile
-            if (!g1.Tag.ToString().Contains("player") && g2.Tag.ToString().Contains("splash"))
+            if (!g1.Tag.ToString().Contains("player") && Convert.ToString(g2.Tag).Contains("splash"))
             {
                 return false;
             }

@@ -131,6 +131,7 @@ namespace sedohr.weapon
         public Projectile createPistolProjectile(PlayerIndex index, sedohr.weapon.Weapon.weaponType _type, Vector2 _pos, float _rot)
         {
             String newPistolProjectileName = getNextPistolProjectile(index);
+            if (newPistolProjectileName == "") return null;
             Projectile p = pistolProjectiles[newPistolProjectileName];
             p.use(newPistolProjectileName, index, _type, _pos, _rot);
             return p;
@@ -138,6 +139,7 @@ namespace sedohr.weapon
         public Projectile createRocketProjectile(PlayerIndex index, sedohr.weapon.Weapon.weaponType _type, Vector2 _pos, float _rot)
         {
             String newRocketProjectileName = getNextRocketProjectile(index);
+            if (newRocketProjectileName == "") return null;
             Projectile rocketProj = rocketProjectiles[newRocketProjectileName];
             rocketProj.use(newRocketProjectileName, index, _type, _pos, _rot);
 
@@ -149,7 +151,7 @@ namespace sedohr.weapon
         {
 
             // Returns "" when all 20 of the player's projectiles are active; the create methods
-            // then index the dictionary with "", which throws KeyNotFoundException.
+            // then return null and nothing is fired.
             foreach (String s in pistolProjectiles.Keys)
             {
                 if ("player" + (((int)index) + 1) == s.Substring(0,s.IndexOf(' ')) && !pistolProjectiles[s].Active)

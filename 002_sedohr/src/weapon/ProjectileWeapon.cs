@@ -47,7 +47,7 @@ namespace sedohr.weapon
                     projectileOffset.Y = (float)(Y_WEAPON_OFFSET * System.Math.Sin(rotation));
                     Projectile proj = shootProjectile(position + projectileOffset, rotation);
 
-                    if (weaponGenre == weaponType.ROCKET)
+                    if (proj != null && weaponGenre == weaponType.ROCKET)
                     {
                         // The key is the weapon name from its last 'p' onward, for example
                         // "player2" from a name ending in "player2". This must match the key used
@@ -78,6 +78,8 @@ namespace sedohr.weapon
             {
                 ret = ProjectileManager.getSingleton.createPistolProjectile(playerNum, weaponGenre, position, rotation);
             }
+            // Every projectile of this player is in flight: nothing is fired.
+            if (ret == null) return null;
 
             // Projectiles are stored by entity name. A projectile with a name already in the map
             // replaces the old entry, so the map never holds duplicates.
