@@ -5,6 +5,7 @@ using System.Reflection;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Input;
 using FarseerGames.FarseerPhysics;
+using FarseerGames.FarseerPhysics.Collisions;
 using FarseerGames.FarseerPhysics.Dynamics;
 using melnefen.engine;
 using melnefen.graphics;
@@ -554,7 +555,7 @@ namespace sedohr.tests
                 {
                     Body body = BodyFactory.Instance.CreateRectangleBody(sim, 20, 20, 1);
                     body.Position = at;
-                    FarseerGames.FarseerPhysics.Collisions.GeomFactory.Instance.CreateRectangleGeom(sim, body, 20, 20);
+                    GeomFactory.Instance.CreateRectangleGeom(sim, body, 20, 20);
                     untagged.Add(body);
                 }
                 try
