@@ -104,7 +104,7 @@ namespace rhodes.audio
         /// <summary>
         /// Plays the sound effect once, over any others playing. Names not added are not played.
         /// </summary>
-        public void playSoundFXs(string name)
+        public void playSoundFX(string name)
         {
             if (_soundFXs.ContainsKey(name))
             {

@@ -285,7 +285,7 @@ namespace sedohr.objects
         {
             get { return _capturedSimpleObjects; }
         }
-        public SortedDictionary<String, CompoundObject> CapturedCompoundOjbects
+        public SortedDictionary<String, CompoundObject> CapturedCompoundObjects
         {
             get { return _capturedCompoundObjects; }
         }

@@ -136,7 +136,7 @@ namespace sedohr.weapon
                         rotationQueue.Enqueue(rotation);
 
                     // play the laser sound fx
-                    AudioManager.getSingleton.playSoundFXs("laser");
+                    AudioManager.getSingleton.playSoundFX("laser");
 
                     // activate laser beam segments at present position
                     foreach (LaserBeam laserBeamSegment in laserBeamDictionary.Values)

@@ -61,7 +61,7 @@ namespace sedohr.weapon
         private static Layer _particleLayer;
 
         private static int _explosionIndex = 0;
-        private static int _trialIndex = 0;
+        private static int _trailIndex = 0;
 
         private string playerName;
         protected PlayerIndex playerNum;
@@ -200,29 +200,29 @@ namespace sedohr.weapon
             if (this.weaponGenre.Equals(Weapon.weaponType.ROCKET))
             {
                 //Start the Particle Effect
-                if (_trailParticles[_trialIndex] == null)
+                if (_trailParticles[_trailIndex] == null)
                 {
-                    _trailParticles[_trialIndex] = ParticleManager.getSingleton.load("trial", "assets/particles/trailEffect");
-                    _particleLayer.AddParticle("trail" + _trialIndex, _trailParticles[_trialIndex]);
+                    _trailParticles[_trailIndex] = ParticleManager.getSingleton.load("trial", "assets/particles/trailEffect");
+                    _particleLayer.AddParticle("trail" + _trailIndex, _trailParticles[_trailIndex]);
                 }
 
                 // The trail is re-registered under the new projectile name, so a recycled trail
                 // slot follows this shot.
-                _trailParticles[_trialIndex].reRegister(projectileName);
+                _trailParticles[_trailIndex].reRegister(projectileName);
 
-                foreach (PointEmitter emitter in _trailParticles[_trialIndex].Emitters)
+                foreach (PointEmitter emitter in _trailParticles[_trailIndex].Emitters)
                 {
                     emitter.EmitterPosition = position;
                     emitter.IsActive = true;
                 }
 
-                if (_trialIndex < _NUMOFTRAILS - 1)
+                if (_trailIndex < _NUMOFTRAILS - 1)
                 {
-                    _trialIndex++;
+                    _trailIndex++;
                 }
                 else
                 {
-                    _trialIndex = 0;
+                    _trailIndex = 0;
                 }
             }
         }
@@ -330,7 +330,7 @@ namespace sedohr.weapon
                 if (this.weaponGenre.Equals(Weapon.weaponType.ROCKET))
                 {
                     //Play the explosion sounds
-                    AudioManager.getSingleton.playSoundFXs("explosion");
+                    AudioManager.getSingleton.playSoundFX("explosion");
 
                     //KnockBackAcceleration
                     g2.Body.ApplyImpulse(this._physicsBody.Body.Mass * this.KnockBackAcceleration);

@@ -94,11 +94,11 @@ namespace sedohr.weapon
 
             if (((weaponGenre).Equals(weaponType.ROCKET)))
             {
-                AudioManager.getSingleton.playSoundFXs("rocketShot");
+                AudioManager.getSingleton.playSoundFX("rocketShot");
             }
             else
             {
-                AudioManager.getSingleton.playSoundFXs("pistolShot");
+                AudioManager.getSingleton.playSoundFX("pistolShot");
             }
 
             return ret;
