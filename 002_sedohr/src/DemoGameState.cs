@@ -329,9 +329,9 @@ namespace sedohr
             }
 
             // Background stars
-            Sprite crosshair = SpriteManager.getSingleton.get("background_stars");
+            Sprite backgroundStars = SpriteManager.getSingleton.get("background_stars");
             // The star backdrop is drawn at four times its size.
-            crosshair.Scale = new Vector2(4f, 4f);
+            backgroundStars.Scale = new Vector2(4f, 4f);
         }
 
         /// <summary>
@@ -712,7 +712,7 @@ namespace sedohr
         /// </summary>
         private void loadHull()
         {
-            Layer objectLayer = SceneManager.getSingleton.getActiveScene().getLayer(3);
+            Layer hullLayer = SceneManager.getSingleton.getActiveScene().getLayer(3);
 
             for( int i = 1; i <= 70; i++ )
             {
@@ -738,7 +738,7 @@ namespace sedohr
                 Hull hull = new Hull( "hulltile" + i, simpleEntity );
                 // The hull's sprite is added to the layer, and the hull itself goes to the
                 // manager, which updates it each frame.
-                objectLayer.AddSprite( hull.Name, hull.Entity.Sprite );
+                hullLayer.AddSprite( hull.Name, hull.Entity.Sprite );
                 HullManager.getSingleton.Add( hull );
             }
         }

@@ -34,8 +34,8 @@ namespace sedohr
 
         public override void load()
         {
-            Level demo = GraphicsCore.getSingleton.Content.Load<Level>("assets/levels/space");
-            demo.load(GAME_STATE_NAME, objectmanager);
+            Level level = GraphicsCore.getSingleton.Content.Load<Level>("assets/levels/space");
+            level.load(GAME_STATE_NAME, objectmanager);
 
             // The light goes on scene layer 5.
             Layer layer = SceneManager.getSingleton.getActiveScene().getLayer(5);

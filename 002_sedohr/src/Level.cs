@@ -65,17 +65,17 @@ namespace sedohr
                 {
                     CompoundObject compoundObject = objectManager.loadCompound(cmpObj);
 
-                    foreach (SimpleEntity i in compoundObject.Compound.Entities)
+                    foreach (SimpleEntity entity in compoundObject.Compound.Entities)
                     {
-                        l.AddSprite(i.Sprite.Name, i.Sprite);
+                        l.AddSprite(entity.Sprite.Name, entity.Sprite);
                         // Only an entity whose sprite is named "generator_2" gets the smoke effect
                         // attached.
-                        if (i.Sprite.Name.Equals("generator_2"))
+                        if (entity.Sprite.Name.Equals("generator_2"))
                         {
-                            _generatorSmoke.register(i.Sprite.Name);
-                            foreach (DirectionalEmitter se in _generatorSmoke.Emitters)
+                            _generatorSmoke.register(entity.Sprite.Name);
+                            foreach (DirectionalEmitter emitter in _generatorSmoke.Emitters)
                             {
-                                se.IsActive = true;
+                                emitter.IsActive = true;
                             }
                             // The particle key is fixed, so a second "generator_2" in the same
                             // layer reuses the same key.

@@ -421,7 +421,7 @@ namespace sedohr
 		private void loadHull()
 		{
 			// Hull tiles are drawn on layer 3, apart from the sprite layer used for the players.
-			Layer spriteLayer = SceneManager.getSingleton.getActiveScene().getLayer(3);
+			Layer hullLayer = SceneManager.getSingleton.getActiveScene().getLayer(3);
 
 			int size = 70;
 			// Tiles are named hulltile1 to hulltile70; the numbers skipped below get no tile.
@@ -445,7 +445,7 @@ namespace sedohr
                 }
 				SimpleEntity entity = EntityManager.getSingleton.getSimple("hulltile" + num);
 				Hull tile = new Hull("hulltile" + num, entity);
-				spriteLayer.AddSprite(tile.Name, tile.Entity.Sprite);
+				hullLayer.AddSprite(tile.Name, tile.Entity.Sprite);
 
                 
 				HullManager.getSingleton.Add(tile);

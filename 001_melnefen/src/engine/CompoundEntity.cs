@@ -70,63 +70,62 @@ namespace melnefen.engine
             // list, and it is added last.
             List<SimpleEntity> l = new List<SimpleEntity>();
 
-            String s = name;
             // Throws KeyNotFoundException if the piece has no joint list, and that includes a
             // piece already separated.
-            List<Joint> tjoint = _joints[s];
-            _joints.Remove(s);
-            foreach (Joint j in tjoint)
+            List<Joint> pieceJoints = _joints[name];
+            _joints.Remove(name);
+            foreach (Joint j in pieceJoints)
             {
                 if (j.GetType() == typeof(RevoluteJoint))
                 {
-                    String f = (String)((RevoluteJoint)j).Body1.Tag;
+                    String neighbourTag = (String)((RevoluteJoint)j).Body1.Tag;
                     // Body tags may hold a longer path. The text after the last '/' is taken as
                     // the neighbour's key; for example, a tag of "ship/wing" gives "wing".
-                    if (f.Substring(f.LastIndexOf('/') + 1) == s)
+                    if (neighbourTag.Substring(neighbourTag.LastIndexOf('/') + 1) == name)
                     {
-                        f = (String)((RevoluteJoint)j).Body2.Tag;
+                        neighbourTag = (String)((RevoluteJoint)j).Body2.Tag;
                     }
-                    String firstName = f.Substring(f.LastIndexOf('/') + 1);
-                    List<Joint> jlist = _joints[firstName];
+                    String neighbourName = neighbourTag.Substring(neighbourTag.LastIndexOf('/') + 1);
+                    List<Joint> jlist = _joints[neighbourName];
                     jlist.Remove(j);
                     if (jlist.Count == 0)
                     {
-                        _joints.Remove(firstName);
+                        _joints.Remove(neighbourName);
                         // The tag is reset to the short name so the piece no longer carries the
                         // compound path once it stands alone.
-                        _entities[firstName].PhysicsBody.Body.Tag = firstName;
-                        EntityManager.getSingleton.addSimple(_entities[firstName]);
-                        l.Add(_entities[firstName]);
-                        _entities.Remove(firstName);
+                        _entities[neighbourName].PhysicsBody.Body.Tag = neighbourName;
+                        EntityManager.getSingleton.addSimple(_entities[neighbourName]);
+                        l.Add(_entities[neighbourName]);
+                        _entities.Remove(neighbourName);
                     }
                 }
                 else if (j.GetType() == typeof(AngleJoint))
                 {
-                    String sec = (String)((AngleJoint)j).Body1.Tag;
-                    if (sec.Substring(sec.LastIndexOf('/') + 1) == s)
+                    String neighbourTag = (String)((AngleJoint)j).Body1.Tag;
+                    if (neighbourTag.Substring(neighbourTag.LastIndexOf('/') + 1) == name)
                     {
-                        sec = (String)((AngleJoint)j).Body2.Tag;
+                        neighbourTag = (String)((AngleJoint)j).Body2.Tag;
                     }
-                    String secName = sec.Substring(sec.LastIndexOf('/') + 1);
-                    List<Joint> alist = _joints[secName];
+                    String neighbourName = neighbourTag.Substring(neighbourTag.LastIndexOf('/') + 1);
+                    List<Joint> alist = _joints[neighbourName];
                     alist.Remove(j);
                     if (alist.Count == 0)
                     {
-                        _joints.Remove(secName);
-                        _entities[secName].PhysicsBody.Body.Tag = secName;
-                        EntityManager.getSingleton.addSimple(_entities[secName]);
-                        l.Add(_entities[secName]);
-                        _entities.Remove(secName);
+                        _joints.Remove(neighbourName);
+                        _entities[neighbourName].PhysicsBody.Body.Tag = neighbourName;
+                        EntityManager.getSingleton.addSimple(_entities[neighbourName]);
+                        l.Add(_entities[neighbourName]);
+                        _entities.Remove(neighbourName);
                     }
                 }
                 // Every joint is removed from the simulator, whatever its type. Joint types other
                 // than revolute and angle do not release their neighbour.
                 PhysicsManager.getSingleton.PhysicsSimulator.Remove(j);
             }
-            _entities[s].PhysicsBody.Body.Tag = s;
-            EntityManager.getSingleton.addSimple(_entities[s]);
-            l.Add(_entities[s]);
-            _entities.Remove(s);
+            _entities[name].PhysicsBody.Body.Tag = name;
+            EntityManager.getSingleton.addSimple(_entities[name]);
+            l.Add(_entities[name]);
+            _entities.Remove(name);
 
             return l;
         }

@@ -26,9 +26,9 @@ namespace melnefen.graphics
             short height = input.ReadInt16();
             int defaultId = input.ReadInt32();
             List<Point> frameCell = input.ReadObject<List<Point>>();
-            Dictionary<String, Point> sprites = input.ReadObject<Dictionary<String, Point>>();
+            Dictionary<String, Point> animations = input.ReadObject<Dictionary<String, Point>>();
 
-            return new SpriteMap(width, height, defaultId, bgElements, fgElements, frameCell, sprites);
+            return new SpriteMap(width, height, defaultId, bgElements, fgElements, frameCell, animations);
         }
     }
 }

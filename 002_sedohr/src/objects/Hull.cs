@@ -130,11 +130,11 @@ namespace sedohr.objects
             {
                 if (g2.Tag != null)
                 {
-                    string str2 = g2.Tag.ToString();
-                    if (str2.Contains("projectile"))
+                    string otherTag = g2.Tag.ToString();
+                    if (otherTag.Contains("projectile"))
                     {
                         _cooldown = COOLDOWN;
-                        Projectile projTmp = ProjectileManager.getSingleton.get(str2);
+                        Projectile projTmp = ProjectileManager.getSingleton.get(otherTag);
                         if (projTmp != null && projTmp.Active == true)
                         {
                             if (takeDamage(projTmp.damage))

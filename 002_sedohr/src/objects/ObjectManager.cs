@@ -192,13 +192,13 @@ namespace sedohr.objects
             //load the compound entity
             CompoundEntity compound = EntityManager.getSingleton.loadCompound(input.ReadString());
             //read the map and the number
-            Dictionary<String, int> map = input.ReadObject<Dictionary<String, int>>();
+            Dictionary<String, int> tension = input.ReadObject<Dictionary<String, int>>();
             // A second string-to-int map, read right after the first.
-            Dictionary<String, int> empty = input.ReadObject<Dictionary<String, int>>();
+            Dictionary<String, int> health = input.ReadObject<Dictionary<String, int>>();
             System.Console.Out.WriteLine("ljasdlfjaslkfjlksajfljsafljafja");
 
             //create a new compound with the contents
-            return new CompoundObject(name, compound, map, empty);
+            return new CompoundObject(name, compound, tension, health);
         }
     }
 }

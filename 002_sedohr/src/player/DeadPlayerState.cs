@@ -54,13 +54,13 @@ namespace sedohr.player
         {
             // A far off-screen spot keeps the dead body away from play without removing it from
             // the simulation.
-            Vector2 _deathLocation = new Vector2(-10000, -10000);
+            Vector2 deathLocation = new Vector2(-10000, -10000);
             Console.Out.WriteLine(_player.PlayerName + " DEAD");
             _player.Entity.PhysicsBody.Body.ClearForce();
             _player.Entity.PhysicsBody.Body.LinearVelocity = Vector2.Zero;
-            _player.Entity.PhysicsBody.Body.Position = _deathLocation;
-            _player.Entity.Sprite.Position = _deathLocation;
-            _player.CurrentWeapon.Sprite.Position = _deathLocation;
+            _player.Entity.PhysicsBody.Body.Position = deathLocation;
+            _player.Entity.Sprite.Position = deathLocation;
+            _player.CurrentWeapon.Sprite.Position = deathLocation;
             Camera2D.getSingleton.unregister(_player.Entity.Name);
             _player.Entity.Active = false;
             _player.HealthPoints = 0;

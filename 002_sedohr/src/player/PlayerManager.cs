@@ -166,7 +166,7 @@ namespace sedohr.player
 
             // Indexes the laser particle slots. It advances only when a laser is found, so it
             // stays in step with update()'s indexing only when every player owns a laser.
-            int adjustment = 0;
+            int laserSlot = 0;
             foreach (Player player in this.Players.Values)
             {
                 //Color the players and their weapons
@@ -220,9 +220,9 @@ namespace sedohr.player
                     {
                         sceneLayer.AddSprite(player.PlayerName, player.Entity.Sprite);
 
-                        this._laserParticles[adjustment] = ParticleManager.getSingleton.load("laser", "assets/particles/laserEffect");
-                            sceneLayer.AddParticle("laser" + player.PlayerName, this._laserParticles[adjustment]);
-                        adjustment++;
+                        this._laserParticles[laserSlot] = ParticleManager.getSingleton.load("laser", "assets/particles/laserEffect");
+                            sceneLayer.AddParticle("laser" + player.PlayerName, this._laserParticles[laserSlot]);
+                        laserSlot++;
 
                         //Make the laser reflector only registers once
                         Laser laser = (Laser)weapon;
@@ -273,7 +273,7 @@ namespace sedohr.player
             }
 
             //Update all the players
-            int i2 = 0;
+            int playerSlot = 0;
             foreach (Player player in this._players.Values)
             {
                 player.update(elapsedTime);
@@ -284,7 +284,7 @@ namespace sedohr.player
                     {
                         if (weapon.Genre == Weapon.weaponType.LASER)
                         {
-                            foreach(SplineEmitter emitter in this._laserParticles[i2].Emitters)
+                            foreach(SplineEmitter emitter in this._laserParticles[playerSlot].Emitters)
                             {
                                 if (weapon.isFiring)
                                 {
@@ -312,7 +312,7 @@ namespace sedohr.player
                         }
                     }
                 }
-                i2++;
+                playerSlot++;
             }
         }
 

@@ -279,7 +279,7 @@ namespace sedohr.weapon
             //See if this projectile actually hit the other thing
             if (g1.Tag.Equals(_name) && g2.Tag != null)
             {
-                string adjustment = null;
+                string ownWeapon = null;
                 string weaponToCompare = g2.Tag.ToString();
                 //See if the object is a weapon and if it has a higher damage
                 if (weaponToCompare.Contains(PISTOL_STRING) || weaponToCompare.Contains(ROCKET_STRING) || weaponToCompare.Contains(LASER_STRING))
@@ -287,17 +287,17 @@ namespace sedohr.weapon
                     //Determine the level of each weapon
                     if (this.weaponGenre.Equals(Weapon.weaponType.PISTOL))
                     {
-                        adjustment = PISTOL_STRING;
+                        ownWeapon = PISTOL_STRING;
                     }
 
                     else if (this.weaponGenre.Equals(Weapon.weaponType.ROCKET))
                     {
-                        adjustment = ROCKET_STRING;
+                        ownWeapon = ROCKET_STRING;
                     }
 
                     else if (this.weaponGenre.Equals(Weapon.weaponType.LASER))
                     {
-                        adjustment = LASER_STRING;
+                        ownWeapon = LASER_STRING;
                     }
 
                     if (weaponToCompare.Contains(PISTOL_STRING))
@@ -319,7 +319,7 @@ namespace sedohr.weapon
                     }
 
                     //Let this projectile pass through any weapon with a greater level than it
-                    if (ProjectileManager.getSingleton.WeaponLevels[adjustment] > ProjectileManager.getSingleton.WeaponLevels[weaponToCompare])
+                    if (ProjectileManager.getSingleton.WeaponLevels[ownWeapon] > ProjectileManager.getSingleton.WeaponLevels[weaponToCompare])
                     {
                         return true;
                     }

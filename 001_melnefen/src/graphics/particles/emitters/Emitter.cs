@@ -38,7 +38,7 @@ namespace melnefen.graphics.particles.emitters
         /// <summary>
         /// Scratch values reused for each particle and kept between calls.
         /// </summary>
-        float _timeRatio, _tempVel;
+        float _timeRatio, _tempSpeed;
 
         // SPRITE MAP - ALL EMITTERS USE ONE SPRITE MAP
         protected SpriteMap _spriteMap;
@@ -186,12 +186,12 @@ namespace melnefen.graphics.particles.emitters
             _particles[index].size = _particles[index].startSize;
 
             // VELOCITY
-            _tempVel = calcRandomVal(_minStartSpeed, _maxStartSpeed);
+            _tempSpeed = calcRandomVal(_minStartSpeed, _maxStartSpeed);
             // The velocity argument is a direction scaled by the drawn speed, so its length also
             // multiplies the speed.
-            _particles[index].startVelocity = new Vector2(_tempVel * velocity.X, _tempVel * velocity.Y);
-            _tempVel = calcRandomVal(_minEndSpeed, _maxEndSpeed);
-            _particles[index].endVelocity = new Vector2(_tempVel * velocity.X, _tempVel * velocity.Y);
+            _particles[index].startVelocity = new Vector2(_tempSpeed * velocity.X, _tempSpeed * velocity.Y);
+            _tempSpeed = calcRandomVal(_minEndSpeed, _maxEndSpeed);
+            _particles[index].endVelocity = new Vector2(_tempSpeed * velocity.X, _tempSpeed * velocity.Y);
 
             // ROTATION
             _particles[index].rotation = ((float)_randomizer.NextDouble() * _startRotationRange - _startRotationRange / 2) * ((_randomizer.Next(2) * 2) - 1);

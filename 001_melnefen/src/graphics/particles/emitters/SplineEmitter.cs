@@ -256,18 +256,18 @@ namespace melnefen.graphics.particles.emitters
             // First, clone the control points array
 
             // Create two temporary buffers
-            Vector2[] _newArray1 = _emitterPositions.ToArray();
+            Vector2[] points = _emitterPositions.ToArray();
 
             // Create a temp buffers for List in place
-            List<Vector2> _newArray2 = new List<Vector2>();
+            List<Vector2> positions = new List<Vector2>();
             // The control points are copied into a new list so the clone can move independently of
             // this emitter. Particle state is not copied.
-            for (int i = 0; i < _newArray1.Length; i++)
+            for (int i = 0; i < points.Length; i++)
             {
-                _newArray2.Add(_newArray1[i]);
+                positions.Add(points[i]);
             }
 
-            spline = new SplineEmitter(_newArray2, _blendEffect, _spriteMapName, _maxFrame, _particlesPerSec, _particleAmount, _emitLifetime, _particleLifetime, _particleLifeRandomizer, _startRotationRange, _minStartRotSpeed, _maxStartRotSpeed, _minEndRotSpeed, _maxEndRotSpeed, _minStartSize, _maxStartSize, _minEndSize, _maxEndSize, _minStartSpeed, _maxStartSpeed, _minEndSpeed, _maxEndSpeed, _minStartColor, _maxStartColor, _minEndColor, _maxEndColor);
+            spline = new SplineEmitter(positions, _blendEffect, _spriteMapName, _maxFrame, _particlesPerSec, _particleAmount, _emitLifetime, _particleLifetime, _particleLifeRandomizer, _startRotationRange, _minStartRotSpeed, _maxStartRotSpeed, _minEndRotSpeed, _maxEndRotSpeed, _minStartSize, _maxStartSize, _minEndSize, _maxEndSize, _minStartSpeed, _maxStartSpeed, _minEndSpeed, _maxEndSpeed, _minStartColor, _maxStartColor, _minEndColor, _maxEndColor);
         }
 
         /// <summary>
