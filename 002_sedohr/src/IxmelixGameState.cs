@@ -86,31 +86,22 @@ namespace sedohr
             // The light follows player one's mouse.
             light1.Position = new Vector3(input.current[0].mousePosition.X, input.current[0].mousePosition.Y, 10);
 
-            KeyboardState pressed_keys;
-            pressed_keys = Keyboard.GetState();
-
             // Checked on every frame the key is held, so one long press can pop more than one
             // state.
-            if (pressed_keys.IsKeyDown(Keys.Escape) == true)
+            if (Keyboard.GetState().IsKeyDown(Keys.Escape) == true)
             {
                 Console.Out.WriteLine(GAME_STATE_NAME + " escape");
                 _parent.popGameState();
             }
 
-            KeyboardState pressed_keys2;
-            pressed_keys2 = Keyboard.GetState();
-
-            if (pressed_keys2.IsKeyDown(Keys.Add) == true)
+            if (Keyboard.GetState().IsKeyDown(Keys.Add) == true)
             {
                 // Zoom and camera moves are applied per frame, not per second, so their speed
                 // depends on the frame rate.
                 Camera2D.getSingleton.Zoom = Camera2D.getSingleton.Zoom + .01f;
             }
 
-            KeyboardState pressed_keys3;
-            pressed_keys3 = Keyboard.GetState();
-
-            if (pressed_keys3.IsKeyDown(Keys.Subtract) == true)
+            if (Keyboard.GetState().IsKeyDown(Keys.Subtract) == true)
             {
                 Camera2D.getSingleton.Zoom = Camera2D.getSingleton.Zoom - .01f;
             }
@@ -118,34 +109,22 @@ namespace sedohr
 
 
 
-            KeyboardState pressed_keys4;
-            pressed_keys4 = Keyboard.GetState();
-
-            if (pressed_keys4.IsKeyDown(Keys.Up) == true)
+            if (Keyboard.GetState().IsKeyDown(Keys.Up) == true)
             {
                 Camera2D.getSingleton.Position = new Vector2(Camera2D.getSingleton.Position.X, Camera2D.getSingleton.Position.Y - 10);
             }
 
-            KeyboardState pressed_keys5;
-            pressed_keys5 = Keyboard.GetState();
-
-            if (pressed_keys5.IsKeyDown(Keys.Left) == true)
+            if (Keyboard.GetState().IsKeyDown(Keys.Left) == true)
             {
                 Camera2D.getSingleton.Position = new Vector2(Camera2D.getSingleton.Position.X - 10, Camera2D.getSingleton.Position.Y);
             }
 
-            KeyboardState pressed_keys6;
-            pressed_keys6 = Keyboard.GetState();
-
-            if (pressed_keys6.IsKeyDown(Keys.Down) == true)
+            if (Keyboard.GetState().IsKeyDown(Keys.Down) == true)
             {
                 Camera2D.getSingleton.Position = new Vector2(Camera2D.getSingleton.Position.X, Camera2D.getSingleton.Position.Y + 10);
             }
 
-            KeyboardState pressed_keys7;
-            pressed_keys7 = Keyboard.GetState();
-
-            if (pressed_keys7.IsKeyDown(Keys.Right) == true)
+            if (Keyboard.GetState().IsKeyDown(Keys.Right) == true)
             {
                 Camera2D.getSingleton.Position = new Vector2(Camera2D.getSingleton.Position.X + 10, Camera2D.getSingleton.Position.Y);
             }

@@ -423,9 +423,8 @@ namespace sedohr
 			// Hull tiles are drawn on layer 3, apart from the sprite layer used for the players.
 			Layer hullLayer = SceneManager.getSingleton.getActiveScene().getLayer(3);
 
-			int size = 70;
 			// Tiles are named hulltile1 to hulltile70; the numbers skipped below get no tile.
-			for (int num = 1; num <= size; ++num)
+			for (int num = 1; num <= 70; ++num)
 			{
 				switch (num)
 				{

@@ -81,11 +81,11 @@ namespace sedohr.objects
             vSurfaceNorm.Normalize();
             // Force along the line between the two body centres. Force (30, 40) has length 50; if
             // that line points along (0, 1) the dot is 0.8, giving tension 40.
-            float fHitTension = (float)Math.Abs(geometry2.Body.Force.Length() *
+            float fHitTension = Math.Abs(geometry2.Body.Force.Length() *
                 Vector2.Dot(vVelDir, vSurfaceNorm));
 
             Console.Out.WriteLine(fHitTension);
-            if (_tension[vNames[1]] < (float)fHitTension)
+            if (_tension[vNames[1]] < fHitTension)
             {
                 // Each hit over the threshold costs a fixed 20 health, however far past it the
                 // force goes.

@@ -17,9 +17,7 @@ namespace sedohr.objects
         {
             string name = input.ReadString();
             SimpleEntity simple = EntityManager.getSingleton.loadSimple(input.ReadString());
-            SimpleObject simpleObj = new SimpleObject(name, simple);
-
-            return simpleObj;
+            return new SimpleObject(name, simple);
         }
     }
 }

@@ -168,15 +168,14 @@ namespace sedohr.player
         {
             foreach (Contact contact in cl)
             {
-                Contact tmpContact = contact;
                 // Only contacts facing up with |X| < 0.5 count as ground, which skips walls and
                 // steep slopes.
-                if (tmpContact.Normal.Y < 0 && Math.Abs(tmpContact.Normal.X) < 0.5f)
+                if (contact.Normal.Y < 0 && Math.Abs(contact.Normal.X) < 0.5f)
                 {
                     // The direction is set at right angles to the contact normal, so the player
                     // moves along the slope.
-                    _moveVector.X = Math.Abs(tmpContact.Normal.Y);
-                    _moveVector.Y = tmpContact.Normal.X;
+                    _moveVector.X = Math.Abs(contact.Normal.Y);
+                    _moveVector.Y = contact.Normal.X;
                 }
             }
 

@@ -246,11 +246,9 @@ namespace sedohr.weapon
             geomList.Add(laserBeamCollisionGeom);
 
             // combine body and geom and add to projectile
-            PhysicsBody laserBeam = PhysicsManager.getSingleton.addPhysicsBody(name, laserBeamPhysicsBody, geomList);
+            PhysicsBody physicsBody = PhysicsManager.getSingleton.addPhysicsBody(name, laserBeamPhysicsBody, geomList);
 
-            LaserBeam newLaserBeam = new LaserBeam(name, laserBeamSprite, laserBeam, this.playerNum);
-
-            return newLaserBeam;
+            return new LaserBeam(name, laserBeamSprite, physicsBody, this.playerNum);
         }
 
         /// <summary>

@@ -256,7 +256,7 @@ namespace sedohr.weapon
                 rotationVector.X = (float)Math.Cos(this._physicsBody.Body.Rotation);
                 rotationVector.Y = (float)Math.Sin(this._physicsBody.Body.Rotation);
                 this._physicsBody.Body.ApplyForce(ROCKET_THRUST * rotationVector);
-                this._physicsBody.Body.Mass -= (float)(FUEL_BURN_RATE * elapsedTime);
+                this._physicsBody.Body.Mass -= FUEL_BURN_RATE * elapsedTime;
             }
         }
 

@@ -239,8 +239,7 @@ namespace sedohr.weapon
             // Response is off, so projectiles detect hits without bouncing off anything.
             g.CollisionResponseEnabled = false;
             geoms.Add(g);
-            PhysicsBody body = PhysicsManager.getSingleton.addPhysicsBody(projectileName, b, geoms);
-            return body;
+            return PhysicsManager.getSingleton.addPhysicsBody(projectileName, b, geoms);
         }
     }
 }

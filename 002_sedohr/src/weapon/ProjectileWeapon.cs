@@ -83,13 +83,13 @@ namespace sedohr.weapon
 
             // Projectiles are stored by entity name. A projectile with a name already in the map
             // replaces the old entry, so the map never holds duplicates.
-            if (!projectileDictionary.ContainsKey((ret as SimpleEntity).Name))
+            if (!projectileDictionary.ContainsKey(ret.Name))
             {
-                projectileDictionary.Add((ret as SimpleEntity).Name, ret);
+                projectileDictionary.Add(ret.Name, ret);
             }
             else
             {
-                projectileDictionary[(ret as SimpleEntity).Name] = ret;
+                projectileDictionary[ret.Name] = ret;
             }
 
             if (((weaponGenre).Equals(weaponType.ROCKET)))
