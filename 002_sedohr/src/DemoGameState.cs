@@ -40,8 +40,8 @@ namespace sedohr
         private SortedDictionary<string, Sprite> _hudItems;
         private SortedDictionary<string, Message> _hudMsgItems;
         private Vector2 hudSpritePosition, hudSpriteScale;
-        private Vector2[] _initHealthbarHUDPositions = new Vector2[4];
-        private Vector2[] _initCooldownHUDPositions = new Vector2[4];
+        private Vector2[] _initHealthbarHUDPositions = new Vector2[Input.NUMBER_OF_PLAYERS];
+        private Vector2[] _initCooldownHUDPositions = new Vector2[Input.NUMBER_OF_PLAYERS];
 
         //smoke
         private ParticleEngine _engineSmoke1, _engineSmoke2;
@@ -659,7 +659,7 @@ namespace sedohr
                 {
                     sprite = _hudItems["player" + i + "poshealth"];
                     // 100 health points count as a full bar, giving a scale of 1.
-                    currHealth = player.HealthPoints / 100f;
+                    currHealth = player.HealthPoints / Player.MAX_HEALTH;
                     // The bar moves left by half the width it lost. With a 100 px sprite at 75 HP,
                     // the scale is 0.75 and the shortfall is 0.25 * 50 = 12.5 px. If the sprite is
                     // drawn about its centre, this keeps the left end where the full bar started.

@@ -384,7 +384,7 @@ namespace sedohr
 					sprite = _hudItems["player" + num + "poshealth"];
 					// Assumes 100 is full health; a value above 100 gives a scale over 1 and the
 					// bar grows past its outline.
-					float percentWidth = player.HealthPoints / 100f;
+					float percentWidth = player.HealthPoints / Player.MAX_HEALTH;
 					float pulloutWidth = (1 - percentWidth) * (sprite.Width / 2);
 					// The bar shrinks about its centre, so shifting left by half the lost width
 					// keeps its left edge fixed. At 75 HP: percentWidth 0.75, and a 100-wide

@@ -97,7 +97,7 @@ namespace sedohr.player
             // Starts this point's timer so the next respawn avoids it until it runs out.
             _player.PlayerManager.startSpawnPointTimer(spawnpoint);
 
-            _player.HealthPoints = 100;
+            _player.HealthPoints = Player.MAX_HEALTH;
             _player.Entity.Active = true;
             _player.Entity.PhysicsBody.Body.Position = spawnLoc;
             _player.Entity.Sprite.Position = spawnLoc;

@@ -24,7 +24,7 @@ namespace sedohr.player
             // The move direction follows the slope of the ground; it is changed by
             // collisionCallback.
             _moveVector = new Vector2(1.0f, 0.0f);
-            jumpForce = new Vector2(0, -150000);
+            jumpForce = new Vector2(0, Player.PLAYER_JUMP_FORCE);
 
             _doneLanding = true;
             _idle = true;
@@ -62,9 +62,9 @@ namespace sedohr.player
                 }
                 // The force is applied only while speed is below 300 in that direction, which caps
                 // walking speed.
-                if (_player.Entity.PhysicsBody.Body.LinearVelocity.X >= -300)
+                if (_player.Entity.PhysicsBody.Body.LinearVelocity.X >= -Player.MAX_HORIZONTAL_PLAYER_VELOCITY)
                 {
-                    _player.Entity.PhysicsBody.Body.ApplyForce(_moveVector * -15000.0f);
+                    _player.Entity.PhysicsBody.Body.ApplyForce(_moveVector * -Player.HORIZONTAL_PLAYER_FORCE_ON_GROUND);
                 }
             }
 
@@ -90,9 +90,9 @@ namespace sedohr.player
                         _idle = false;
                     }
                 }
-                if (_player.Entity.PhysicsBody.Body.LinearVelocity.X <= 300)
+                if (_player.Entity.PhysicsBody.Body.LinearVelocity.X <= Player.MAX_HORIZONTAL_PLAYER_VELOCITY)
                 {
-                    _player.Entity.PhysicsBody.Body.ApplyForce(_moveVector * 15000.0f);
+                    _player.Entity.PhysicsBody.Body.ApplyForce(_moveVector * Player.HORIZONTAL_PLAYER_FORCE_ON_GROUND);
                 }
             }
 

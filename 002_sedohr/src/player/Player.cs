@@ -259,7 +259,7 @@ namespace sedohr.player
 
             _currentState = _states["OnGround"];
 
-            _healthPoints = 100;
+            _healthPoints = MAX_HEALTH;
 
             _weapons = new Dictionary<string, Weapon>();
             _weapons.Add("rocketLauncher",new RocketLauncher(playerIndex));
@@ -498,9 +498,8 @@ namespace sedohr.player
             bool canFire = !(_playerControl.cooldown > 0) && !(_playerControl.LaserDuration < 0) && _playerControl.pushingFire();
 
 
-            // Out-of-arena bounds. The right limit reuses HORIZONTAL_PLAYER_FORCE_IN_AIR (3000) as
-            // an X position; the other limits are literal numbers.
-            if (_entity.PhysicsBody.Body.Position.X > Player.HORIZONTAL_PLAYER_FORCE_IN_AIR
+            // Out-of-arena bounds.
+            if (_entity.PhysicsBody.Body.Position.X > 3000
                 || _entity.PhysicsBody.Body.Position.X < -500 || _entity.PhysicsBody.Body.Position.Y > 2500 || _entity.PhysicsBody.Body.Position.Y < - 500 )
             {
                 if (_currentState.Name != "Dead")

@@ -19,10 +19,10 @@ namespace sedohr.player
     class PlayerManager
     {
 
-        public static Vector4 PLAYER_ONE_COLOR = new Vector4(0.63f, 0.39f, 0.39f, 1);
-        public static Vector4 PLAYER_TWO_COLOR = new Vector4(0.39f, 0.39f, 0.63f, 1);
-        public static Vector4 PLAYER_THREE_COLOR = new Vector4(0.39f, 0.63f, 0.39f, 1);
-        public static Vector4 PLAYER_FOUR_COLOR = new Vector4(0.63f, 0.63f, 0.39f, 1);
+        public static Vector4 PLAYER_ONE_COLOR = new Vector4(PRIMARY_COLOR, SECONDARY_COLOR, SECONDARY_COLOR, 1);
+        public static Vector4 PLAYER_TWO_COLOR = new Vector4(SECONDARY_COLOR, SECONDARY_COLOR, PRIMARY_COLOR, 1);
+        public static Vector4 PLAYER_THREE_COLOR = new Vector4(SECONDARY_COLOR, PRIMARY_COLOR, SECONDARY_COLOR, 1);
+        public static Vector4 PLAYER_FOUR_COLOR = new Vector4(PRIMARY_COLOR, PRIMARY_COLOR, SECONDARY_COLOR, 1);
 
         private const int DEFAULT_NUMBER_OF_PLAYERS = 4;
         

@@ -101,7 +101,7 @@ namespace sedohr.weapon
         /// kind ever exist.
         /// </summary>
         private static ParticleEngine[] _explosionParticles = new ParticleEngine[_NUMOFEXPLOSIONS];
-        private static ParticleEngine[] _trailParticles = new ParticleEngine[16];
+        private static ParticleEngine[] _trailParticles = new ParticleEngine[_NUMOFTRAILS];
         #endregion;
 
         private Vector2 OFF_SCREEN_POSITION = new Vector2(-5000, -5000);
@@ -251,7 +251,7 @@ namespace sedohr.weapon
             base.update(elapsedTime);
 
             // update projectile thrust
-            if (this.weaponGenre.Equals(Weapon.weaponType.ROCKET) && this._physicsBody.Body.Mass > 5)
+            if (this.weaponGenre.Equals(Weapon.weaponType.ROCKET) && this._physicsBody.Body.Mass > ROCKET_MIN_MASS)
             {
                 rotationVector.X = (float)Math.Cos(this._physicsBody.Body.Rotation);
                 rotationVector.Y = (float)Math.Sin(this._physicsBody.Body.Rotation);
